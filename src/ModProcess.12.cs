@@ -279,7 +279,7 @@ namespace DorbeRex
                                 // A random approach is drawn from 0 to 5 exclusive, so the result
                                 // is one of the first five Approaches values and never the
                                 // "random" index 5 itself.
-                                Approach = ScriptApproachSelection == 5 ? (Approaches)Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 6) : (Approaches)ScriptApproachSelection;
+                                Approach = ScriptApproachSelection == 5 ? (Approaches)Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 5) : (Approaches)ScriptApproachSelection;
 
                                 // Indexes outside 0 to 2 fall through with no weapons given, so
                                 // new loadout options need a matching case here.

@@ -3,7 +3,7 @@ using System.Drawing;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-
+using UI = GTA.UI;
 using BillsyLiamGTA.Common.SHVDN;
 using BillsyLiamGTA.Common.SHVDN.Elements;
 using BillsyLiamGTA.Common.SHVDN.Ped;

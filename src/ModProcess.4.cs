@@ -8,7 +8,6 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using System;
-using Object = GTA.Object;
 
 namespace DorbeRex
 {

@@ -54,7 +54,7 @@ namespace DorbeRex
                         switch (Approach)
                         {
                             // Heavy Gunman or Aggressive Impact
-                            case Approaches.HeavyGunman: case Approaches.AggressiveImpact:
+                            case Approaches.MainEntrance: case Approaches.Sewer:
 
                                 // While thermal charges are still required, set the first fingerprint scanner
                                 // to the Heist type, otherwise set it to the Concierge type
@@ -123,7 +123,7 @@ namespace DorbeRex
                                     Screen.ClearHelpText();
 
                                     // Lock player controls
-                                    Game.Player.SetControlState(false, SetPlayerControlFlags.LeaveCameraControlsOn);
+                                    Game.Player.SetControlState(false, SetPlayerControlFlags.LeaveCameraControlOn);
 
                                     // Override the movement mode
                                     Function.Call((Hash)0x781DE8FA214E87D2, Function.Call<int>(Hash.PLAYER_ID),

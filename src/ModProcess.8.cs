@@ -256,7 +256,7 @@ namespace DorbeRex
             else if (DeliverToBuyerBlip.Exists())
             {
                 // The checkpoint is hidden and unused while any wanted level is active.
-                if (Player.Wanted.WantedLevel > 0)
+                if (Game.Player.Wanted.WantedLevel > 0)
                 {
                     Screen.ShowSubtitle("Lose the Cops.");
                     if (DeliverToBuyerBlip.Alpha != 0)
@@ -284,7 +284,7 @@ namespace DorbeRex
                         {
                             // The vehicle is kept so it can be hidden during the cutscene and put
                             // back afterwards.
-                            Vehicle player_vehicle = Player.Character.CurrentVehicle;
+                            Vehicle player_vehicle = Game.Player.Character.CurrentVehicle;
                             player_vehicle.BringToHalt(3f);
                             PreviousCurrentVehicle = player_vehicle;
                         }
@@ -324,12 +324,12 @@ namespace DorbeRex
                     if (Function.Call<bool>(Hash.HAS_THIS_CUTSCENE_LOADED, cutscene_name) && Function.Call<bool>(Hash.PREPARE_MUSIC_EVENT, audio_ref))
                     {
                         // Setup Cutscene
-                        BagManager.RemoveBag(Player.Character);
+                        BagManager.RemoveBag(Game.Player.Character);
                         CutsceneTools.PlayerPedModelSet();
                         CutsceneTools.InitCutscenePedCompArrays();
-                        CutsceneTools.SetPedOutfitCutscene("MP_1", Player.Character);
+                        CutsceneTools.SetPedOutfitCutscene("MP_1", Game.Player.Character);
                         CutsceneTools.SetPedOutfitCutscene("MP_2", Belle);
-                        Function.Call(Hash.REGISTER_ENTITY_FOR_CUTSCENE, Player.Character, "MP_1", 0, 0, 64);
+                        Function.Call(Hash.REGISTER_ENTITY_FOR_CUTSCENE, Game.Player.Character, "MP_1", 0, 0, 64);
                         Function.Call(Hash.REGISTER_ENTITY_FOR_CUTSCENE, Belle, "MP_2", 0, 0, 64);
                         // Handle 0 registers MP_3 and MP_4 without any game entity, for cutscene
                         // roles with no matching script entity.
@@ -352,7 +352,7 @@ namespace DorbeRex
                         if (!CutsceneInit)
                         {
                             CutsceneTools.PlayerPedModelSetBack();
-                            CutsceneTools.GetPedOutfitCutscene("MP_1", Player.Character);
+                            CutsceneTools.GetPedOutfitCutscene("MP_1", Game.Player.Character);
                             CutsceneTools.GetPedOutfitCutscene("MP_2", Belle);
                             CutsceneTools.ResetCutscenePedCompArrays();
 
@@ -424,7 +424,7 @@ namespace DorbeRex
                             Screen.FadeIn(500);
 
                         // Money is paid after the fade-in starts and before CleanUp.
-                        Player.Money += take;
+                        Game.Player.Money += take;
                         CleanUp();
                     }
 

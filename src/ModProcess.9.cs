@@ -3,17 +3,10 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using BillsyLiamGTA.Common.SHVDN.Elements;
-using BillsyLiamGTA.Common.SHVDN.Elements.Natives;
 using BillsyLiamGTA.Common.SHVDN.Scaleform.Frontend;
-using static DorbeRex.ModUtility;
 using GTA.UI;
 
-using BillsyLiamGTA.Common.SHVDN.Elements.Natives.Raw;
-using BillsyLiamGTA.Common.SHVDN.Interaction;
-using static BillsyLiamGTA.Common.SHVDN.Managed;
 using static BillsyLiamGTA.Common.SHVDN.Ped.EnemyHandler;
-using static DorbeRex.GameplayCamHandler;
-using static DorbeRex.PedHandler;
 
 namespace DorbeRex
 {

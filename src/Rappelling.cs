@@ -112,6 +112,35 @@ namespace DorbeRex {
         }
 
         /// <summary>
+        /// Called every frame for one rope slot (0 or 1). The first call loads the clip set, makes
+        /// the rope, puts the ped at the top and starts the descent; done is set once the ped has
+        /// reached the bottom.
+        /// </summary>
+        public void Control(Ped ped, int index, ref bool done) {
+            if (StartedGameTime == 0) {
+                ModProcess.LoadClipSet(ClipSet);
+                Vector3 rope = RopePositions[index];
+                Rope = Function.Call<int>(Hash.ADD_ROPE, rope.X, rope.Y, rope.Z, RopeRotation.X, RopeRotation.Y, RopeRotation.Z, RopeLength, 4, RopeLength, 1f, 0f, false, false, false, 1f, false, 0);
+                ped.PositionNoOffset = PedPositions[index];
+                ped.Heading = PedHeading;
+                Function.Call(Hash.TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE, ped, rope.X, rope.Y, rope.Z, PedPositions[index].X, PedPositions[index].Y, PedPositions[index].Z, -80f, Rope, ClipSet, 1, 0);
+                StartedGameTime = Game.GameTime;
+                if (ped == Game.Player.Character) {
+                    Function.Call(Hash.LOCK_MINIMAP_ANGLE, (int)PedHeading);
+                    HasLockedMinimapAngle = true;
+                }
+            }
+
+            if (ped == Game.Player.Character) {
+                CamControl(ped, index);
+            }
+
+            if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, ped, Function.Call<int>(Hash.GET_HASH_KEY, "SCRIPT_TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE")) == 7) {
+                done = true;
+            }
+        }
+
+        /// <summary>
         /// The rope handle is copied to a local because the rope natives take a pointer to the
         /// handle.
         /// </summary>
