@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using BillsyLiamGTA.Common.SHVDN.Ped;
+using DorbeRex;
+using GTA.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DorbeRex.Tests
+{
+    /// <summary>The mod loaded into the stand-in game through the host's driver, played with the host's commands.</summary>
+    public sealed class Game
+    {
+        public readonly Driver Driver;
+
+        public Game(int seed = 1, params string[] missingDlcs)
+        {
+            Driver = new Driver(seed, missingDlcs);
+            Driver.Load(typeof(EnemyHandler).Assembly, typeof(ModProcess).Assembly);
+        }
+
+        public List<string> Lines => Driver.Lines;
+
+        public Game Play(params string[] commands)
+        {
+            foreach (string command in commands) Driver.Run(command);
+            return this;
+        }
+
+        /// <summary>Runs frames until a printed line contains the text (or the time is up); true if it was printed.</summary>
+        public bool WaitFor(string text, int ms = 60000)
+        {
+            int until = Sim.State.GameTime + ms;
+            while (!Printed(text) && Sim.State.GameTime < until) Driver.Run("tick");
+            return Printed(text);
+        }
+
+        public bool Printed(string text) => Lines.Any(l => l.Contains(text));
+
+        public string Last(string kind) => Lines.LastOrDefault(l => l.Contains($"] {kind}:"));
+
+        public GTA.Ped Player => Sim.State.Player.Character;
+
+        /// <summary>At the entry marker as a freemode model, started, the lobby shown.</summary>
+        public static Game InLobby(string model = "mp_m_freemode_01", int seed = 1)
+        {
+            var game = new Game(seed);
+            game.Play("goto 923.5 47.4 80.1", $"model {model}", "tick 2", "press Context", "tick 3");
+            return game;
+        }
+
+        /// <summary>Moves the lobby cursor down to a row (0 is Approach) and accepts it.</summary>
+        public Game Select(int row, int right = 0)
+        {
+            for (int i = 0; i < row; i++) Play("press FrontendDown", "tick");
+            for (int i = 0; i < right; i++) Play("press FrontendRight", "tick");
+            return this;
+        }
+    }
+}
