@@ -98,8 +98,8 @@ namespace GTA
         public bool CanBeTargetted { get; set; } = true;
         public RelationshipGroup RelationshipGroup { get; set; }
         public bool IsPainAudioEnabled { get; set; } = true;
-        public float SeeingRange { get; set; } = 20f;
-        public float VisualFieldPeripheralRange { get; set; } = 20f;
+        public float SeeingRange { get; set; } = 7f;
+        public float VisualFieldPeripheralRange { get; set; } = 7f;
         public Vehicle CurrentVehicle => vehicle != null && vehicle.Exists() ? vehicle : null;
         public bool IsInVehicle() => CurrentVehicle != null;
 

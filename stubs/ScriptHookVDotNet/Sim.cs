@@ -87,6 +87,7 @@ namespace GTA.StandIn
         public static void Reset(int? seed = null, IEnumerable<string> missingDlcs = null, Action<string> output = null)
         {
             State = new GameState();
+            foreach (string name in new[] { "mp_m_freemode_01", "mp_f_freemode_01" }) HashKey(name);
             if (seed.HasValue) State.Random = new Random(seed.Value);
             if (output != null) State.Out = output;
             foreach (string dlc in missingDlcs ?? Enumerable.Empty<string>()) State.MissingDlcs.Add(dlc);

@@ -50,6 +50,18 @@ namespace DorbeRex.Tests
             return game;
         }
 
+        /// <summary>From the lobby of a freemode player: picks the approach (0 Rappel to 5 Random), maybe Halloween, and presses Ready.</summary>
+        public Game Ready(int approach, bool halloween = false)
+        {
+            Select(0, right: approach);
+            if (halloween) Select(3).Play("press FrontendAccept", "tick").Select(1);
+            else Select(4);
+            return Play("press FrontendAccept", "tick");
+        }
+
+        public T Field<T>(string name) =>
+            (T)typeof(ModProcess).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Driver.Script<ModProcess>());
+
         /// <summary>Moves the lobby cursor down to a row (0 is Approach) and accepts it.</summary>
         public Game Select(int row, int right = 0)
         {

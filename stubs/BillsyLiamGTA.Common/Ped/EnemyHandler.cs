@@ -41,6 +41,7 @@ namespace BillsyLiamGTA.Common.SHVDN.Ped
         {
             var enemy = new Enemy(ped, ignoresPlayerUntilAlarm);
             Enemies.Add(enemy);
+            GTA.StandIn.Sim.Print("guard", $"{ped.Model} at {ped.Position}" + (ignoresPlayerUntilAlarm ? " (ignores the player until the alarm)" : ""));
             return enemy;
         }
 
