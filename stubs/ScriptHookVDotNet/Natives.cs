@@ -225,7 +225,12 @@ namespace GTA.StandIn
                 case Hash.GET_PED_EXTRACTED_DISPLACEMENT: return P(a, 0) is Ped xp && xp.Speed != 0f ? 1 : 0;
                 case Hash.IS_PED_IN_COVER: return P(a, 0)?.inCover ?? false;
                 case Hash.TASK_PUT_PED_DIRECTLY_INTO_COVER: if (P(a, 0) is Ped cp) cp.inCover = true; return null;
-                case Hash.GET_ANIM_INITIAL_OFFSET_POSITION: return V(a, 2) + Sim.Rotate(new Vector3(0f, -0.6f, 0f), F(a, 7));
+                case Hash.GET_ANIM_INITIAL_OFFSET_POSITION:
+                    {
+                        // Each clip starts at its own spot beside the scene: up to 1.5 m to either side, 0.6 m in front.
+                        float side = (((uint)Sim.HashKey(Str(a, 0) + "/" + Str(a, 1)) >> 20 & 0xFF) / 255f - 0.5f) * 3f;
+                        return V(a, 2) + Sim.Rotate(new Vector3(side, -0.6f, 0f), F(a, 7));
+                    }
                 case Hash.GET_ANIM_INITIAL_OFFSET_ROTATION: return V(a, 5);
                 case Hash.IS_BULLET_IN_AREA: return S.Bullets.Any(b => b.DistanceTo(V(a, 0)) <= F(a, 3));
 

@@ -304,6 +304,7 @@ namespace GTA.StandIn
             }
 
             foreach (Ped ped in s.Entities.Values.OfType<Ped>().Where(p => p.task != null).ToList()) AdvanceTask(ped);
+            FollowLeader(s.Player.Character);
 
             foreach (Scene scene in s.Scenes.Values)
             {
@@ -337,6 +338,19 @@ namespace GTA.StandIn
         {
             if (State.Cutscene != null && State.CutsceneStart >= 0) Print("cutscene", $"ended {State.Cutscene}");
             State.CutsceneStart = -1;
+        }
+
+        /// <summary>Members of the player's group with nothing else to do run after the player, stopping 2 m short.</summary>
+        private static void FollowLeader(Ped leader)
+        {
+            foreach (Ped ped in State.Entities.Values.OfType<Ped>().Where(p => p != leader && p.Group != 0 && p.Group == leader.Group && p.task == null && p.IsAlive))
+            {
+                if (State.Scenes.Values.Any(scene => scene.Members.Any(m => m.entity == ped))) continue;
+                Vector3 to = leader.position - ped.position;
+                float step = 5f * FrameMs / 1000f;
+                ped.Speed = to.Length() > 2f ? 5f : 0f;
+                if (to.Length() > 2f) ped.position += (System.Math.Min(step, to.Length() - 2f) / to.Length()) * to;
+            }
         }
 
         private static void AdvanceTask(Ped ped)

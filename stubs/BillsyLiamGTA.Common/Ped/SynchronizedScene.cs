@@ -28,8 +28,11 @@ namespace BillsyLiamGTA.Common.SHVDN.Ped
 
         public SynchronizedScene(Entity entity) : this(entity.Position, entity.Rotation) { }
 
+        /// <summary>Starts a new scene at the position, not looped; a scene this object made before is dropped.</summary>
         public void Generate(int holdLastFrameMs = 0)
         {
+            Dispose();
+            looped = false;
             scene = new Sim.Scene { Handle = Sim.NextHandle(), Position = position, Rotation = rotation, Looped = looped };
             Sim.State.Scenes[scene.Handle] = scene;
         }
