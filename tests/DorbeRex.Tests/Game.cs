@@ -28,12 +28,23 @@ namespace DorbeRex.Tests
             return this;
         }
 
-        /// <summary>Runs frames until a printed line contains the text (or the time is up); true if it was printed.</summary>
+        private int cursor;
+
+        /// <summary>Runs frames until a line containing the text is printed after the last line waited for (or the time is up).</summary>
         public bool WaitFor(string text, int ms = 60000)
         {
             int until = Sim.State.GameTime + ms;
-            while (!Printed(text) && Sim.State.GameTime < until) Driver.Run("tick");
-            return Printed(text);
+            while (Sim.State.GameTime < until)
+            {
+                int found = Lines.FindIndex(cursor, l => l.Contains(text));
+                if (found >= 0)
+                {
+                    cursor = found + 1;
+                    return true;
+                }
+                Driver.Run("tick");
+            }
+            return false;
         }
 
         public bool Printed(string text) => Lines.Any(l => l.Contains(text));
@@ -61,6 +72,16 @@ namespace DorbeRex.Tests
 
         public T Field<T>(string name) =>
             (T)typeof(ModProcess).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Driver.Script<ModProcess>());
+
+        /// <summary>At the outer keypad 0 (in the vault's interior): gets in position, then swipes or backs out.</summary>
+        public Game Keycard(string input = "FrontendAccept")
+        {
+            Play("goto 2465.1 -281.62 -70.365");
+            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
+            Play("press Context");
+            Assert.True(WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
+            return Play($"press {input}");
+        }
 
         /// <summary>Moves the lobby cursor down to a row (0 is Approach) and accepts it.</summary>
         public Game Select(int row, int right = 0)

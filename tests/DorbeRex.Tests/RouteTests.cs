@@ -1,0 +1,106 @@
+using GTA.StandIn;
+using Xunit;
+
+namespace DorbeRex.Tests
+{
+    public class RouteTests
+    {
+        [Fact]
+        public void Celebrity_goes_down_through_the_keycards_and_the_mantrap_to_the_vault_cutscene()
+        {
+            var game = Game.InLobby().Ready(4);
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            Assert.True(game.WaitFor("blip added: \"Stairs\""));
+            game.Play("goto 2475 -262 -70.6");
+            Assert.True(game.WaitFor("blip removed: \"Stairs\""));
+            game.Keycard("FrontendCancel");
+            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
+            Assert.Empty(Sim.State.Doors);
+            Assert.True(Sim.State.Player.controlOn);
+            game.Play("press Context");
+            Assert.True(game.WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
+            game.Play("press FrontendAccept");
+            Assert.True(game.WaitFor("sound: Keycard_Success"));
+            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            Assert.All(Sim.State.Doors.Values, d => Assert.Equal(0, d.state));
+            Assert.Equal(4, Sim.State.Doors.Count);
+            game.Play("goto 2440 -250 -71");
+            Assert.True(game.WaitFor("subtitle: Go through the mantrap."));
+            game.Play("goto 2427.48 -246.97 -71");
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~vault door."));
+            Assert.Empty(BillsyLiamGTA.Common.SHVDN.Ped.EnemyHandler.ToList());
+            game.Play("goto 2504.97 -238.31 -70.18");
+            Assert.True(game.WaitFor("subtitle: Wait for ~b~Belle ~w~to reach the ~y~vault."));
+            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT", 11000));
+            Assert.All(Sim.State.Doors.Values, d => Assert.Equal(1, d.state));
+            Assert.True(game.WaitFor("cutscene: started HS3F_MUL_VLT"));
+            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            Assert.True(game.Field<GTA.Prop>("VaultDoor").IsPositionFrozen);
+        }
+
+        [Fact]
+        public void Main_Entrance_passes_through_the_staff_lobby_to_the_basement()
+        {
+            var game = Game.InLobby().Ready(2);
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~staff lobby."));
+            Assert.True(game.WaitFor("marker: shown type 1 at 2525.8 -251.87 -61.29"));
+            game.Play("goto 2525.8 -251.87 -61.29");
+            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
+            Assert.True(game.WaitFor("fade: out over 500 ms"));
+            Assert.True(game.WaitFor("player: moved to 2525.79 -255.57 -60.33"));
+            Assert.True(game.WaitFor("fade: in over 500 ms"));
+            Assert.True(Sim.State.Player.controlOn);
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            game.Play("goto 2475 -262 -70.6");
+            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
+        }
+
+        [Fact]
+        public void Sewer_plants_both_charges_and_detonates_only_outside_the_blast_radius()
+        {
+            var game = Game.InLobby().Ready(3);
+            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
+            game.Keycard();
+            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Play("goto 2427.48 -246.97 -71");
+            Assert.True(game.WaitFor("subtitle: Go through the mantrap."));
+            game.Play("goto 2504.97 -238.31 -70.18");
+            Assert.True(game.WaitFor("subtitle: Plant the ~g~explosives."));
+            foreach (var (spot, charges) in new[] { ("2506.12 -240.71 -70.18", new[] { "first", "next", "final" }), ("2503.48 -240.91 -70.18", new[] { "first", "final" }) })
+            {
+                game.Play($"goto {spot}");
+                Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to plant explosives"));
+                game.Play("press Context");
+                foreach (string charge in charges)
+                {
+                    Assert.True(game.WaitFor($"help: Press ~INPUT_ATTACK~ to plant the {charge} explosive."));
+                    game.Play("press Attack");
+                }
+                Assert.True(game.WaitFor("player: outfit"));
+            }
+            Assert.Equal(82, game.Player.components[5].drawable);
+            Assert.True(game.WaitFor("radius 8"));
+            Assert.True(game.WaitFor("subtitle: Leave the ~r~blast radius."));
+            game.Play("press Context", "tick 30");
+            Assert.False(game.Printed("effect: cut_hs3f_exp_vault"));
+            game.Play("goto 2504.97 -225 -70.18");
+            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to detonate the explosives."));
+            game.Play("press Context");
+            Assert.True(game.WaitFor("effect: cut_hs3f_exp_vault"));
+            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            Assert.False(game.Field<GTA.Prop>("VaultDoor").IsVisible);
+        }
+
+        [Fact]
+        public void Tunnel_doors_report_set_only_once_all_four_are_registered()
+        {
+            var game = new Game();
+            var mod = game.Driver.Script<ModProcess>();
+            Assert.False(mod.SetMantrapTunnelDoors(0));
+            Assert.Equal(4, Sim.State.Doors.Count);
+            Assert.All(Sim.State.Doors.Values, d => Assert.Equal(1, d.state));
+            Assert.True(mod.SetMantrapTunnelDoors(0));
+            Assert.All(Sim.State.Doors.Values, d => Assert.Equal(0, d.state));
+        }
+    }
+}
