@@ -61,12 +61,13 @@ namespace DorbeRex.Tests
             return game;
         }
 
-        /// <summary>From the lobby of a freemode player: picks the approach (0 Rappel to 5 Random), maybe Halloween, and presses Ready.</summary>
+        /// <summary>From the lobby: picks the approach (0 Rappel to 5 Random), maybe Halloween, and presses Ready.</summary>
         public Game Ready(int approach, bool halloween = false)
         {
+            int halloweenRow = Printed("Outfit: <") ? 3 : 2;
             Select(0, right: approach);
-            if (halloween) Select(3).Play("press FrontendAccept", "tick").Select(1);
-            else Select(4);
+            if (halloween) Select(halloweenRow).Play("press FrontendAccept", "tick").Select(1);
+            else Select(halloweenRow + 1);
             return Play("press FrontendAccept", "tick");
         }
 

@@ -6,6 +6,7 @@ using GTA.Math;
 using GTA.Native;
 using GTA.UI;
 using GTA.StandIn;
+using BillsyLiamGTA.Common.SHVDN.Ped;
 
 namespace BillsyLiamGTA.Common.SHVDN.Minigames
 {
@@ -38,7 +39,10 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
             ValueAdded?.Invoke(this, new MinigameValueAddedArgs(value));
         }
 
-        protected void Finish()
+        /// <summary>Called once when the player starts the minigame.</summary>
+        protected virtual void Begin() { }
+
+        protected virtual void Finish()
         {
             active = false;
             IsLooted = true;
@@ -59,6 +63,7 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
             active = true;
             Game.Player.SetControlState(false, SetPlayerControlFlags.LeaveCameraControlOn);
             Sim.Print("minigame", $"{GetType().Name} started");
+            Begin();
         }
 
         public virtual void Dispose() => active = false;
@@ -77,19 +82,46 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
         private readonly TrollyGrabTypes type;
         private int grabbed;
         private Blip blip;
+        private SynchronizedScene scene;
 
         public TrollyGrab(Prop prop, TrollyGrabTypes type) : base(prop) { this.type = type; }
 
         protected override string Prompt => "Press ~INPUT_CONTEXT~ to start grabbing.";
 
+        /// <summary>The player stands at the trolly with the bag open, in a scene with the trolly.</summary>
+        protected override void Begin()
+        {
+            scene = new SynchronizedScene(prop.Position, prop.Rotation);
+            scene.Generate();
+            scene.PlayPed(Game.Player.Character, "anim@heists@ornate_bank@grab_cash", "grab");
+            scene.IsLooped = true;
+        }
+
+        protected override void Finish()
+        {
+            scene?.Dispose();
+            scene = null;
+            base.Finish();
+        }
+
         protected override void Play()
         {
-            Screen.ShowHelpTextThisFrame($"Press ~INPUT_ATTACK~ to grab. {Stacks - grabbed} stacks left.");
+            Screen.ShowHelpTextThisFrame($"Press ~INPUT_ATTACK~ to grab. {Stacks - grabbed} stacks left. Press ~INPUT_FRONTEND_CANCEL~ to stop.");
+            if (Game.IsControlJustPressed(GTA.Control.FrontendCancel))
+            {
+                // Stops with the stacks left on the trolly, to be grabbed later.
+                scene?.Dispose();
+                scene = null;
+                active = false;
+                Game.Player.SetControlState(true);
+                return;
+            }
             if (!Game.IsControlJustPressed(GTA.Control.Attack)) return;
             grabbed++;
             AddValue(StackValues[type]);
             if (grabbed < Stacks) return;
             Sim.Print("minigame", $"{type} trolly empty");
+            prop.model = "hei_prop_hei_cash_trolly_03";
             Finish();
         }
 
@@ -113,6 +145,7 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
         public override void Dispose()
         {
             base.Dispose();
+            scene?.Dispose();
             RemoveBlip();
             if (prop != null && prop.Exists()) prop.Delete();
         }
