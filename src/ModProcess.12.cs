@@ -103,6 +103,7 @@ namespace DorbeRex
                                     HasPreviousPlayerPedOutfitSet = true;
 
                                     PlayerManager.SetPreviousPlayerPedWeapons();
+                                    HasPreviousPlayerPedWeaponsSet = true;
 
                                     Model entryModel = Game.Player.Character.Model;
 

@@ -55,10 +55,13 @@ namespace GTA.StandIn
             ped.task = new Sim.PedTask { Kind = kind, EndTime = duration > 0 ? S.GameTime + duration : int.MaxValue };
         }
 
+        /// <summary>The interior whose coordinates are nearest the entity, within 100 m; a metre of height counts
+        /// as ten across, since the casino's interiors are floors stacked over one another.</summary>
         private static int InteriorAt(Entity entity)
         {
             if (entity == null) return 0;
-            var nearest = S.Interiors.Values.OrderBy(i => i.position.DistanceTo(entity.Position)).FirstOrDefault();
+            Vector3 at = entity.Position;
+            var nearest = S.Interiors.Values.OrderBy(i => new Vector3(i.position.X - at.X, i.position.Y - at.Y, 10f * (i.position.Z - at.Z)).Length()).FirstOrDefault();
             return nearest.id != 0 && nearest.position.DistanceTo(entity.Position) <= 100f ? nearest.id : 0;
         }
 

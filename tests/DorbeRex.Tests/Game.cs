@@ -44,6 +44,7 @@ namespace DorbeRex.Tests
                 }
                 Driver.Run("tick");
             }
+            System.IO.File.WriteAllLines("/tmp/lines.txt", Lines);
             return false;
         }
 
@@ -82,6 +83,50 @@ namespace DorbeRex.Tests
             Play("press Context");
             Assert.True(WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
             return Play($"press {input}");
+        }
+
+        public const string Trolly0 = "2518.9 -238.63 -71.26", Trolly1 = "2523.6 -232.29 -71.26";
+
+        /// <summary>At a vault trolly: starts grabbing and grabs that many stacks.</summary>
+        public Game Grab(string trolly, int stacks)
+        {
+            Play($"goto {trolly}");
+            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to start grabbing."));
+            Play("press Context");
+            Assert.True(WaitFor("minigame: TrollyGrab started"));
+            for (int i = 0; i < stacks; i++) Play("press Attack", "tick");
+            return this;
+        }
+
+        /// <summary>Celebrity from Ready to the open vault, by the shortest way.</summary>
+        public Game CelebrityInVault()
+        {
+            Ready(4);
+            Assert.True(WaitFor("subtitle: Go to the ~y~basement."));
+            Play("goto 2475 -262 -70.6");
+            Assert.True(WaitFor("blip removed: \"Stairs\""));
+            Keycard();
+            Assert.True(WaitFor("subtitle: Enter the ~y~mantrap."));
+            Play("goto 2427.48 -246.97 -71");
+            Assert.True(WaitFor("subtitle: Go to the ~y~vault door."));
+            Play("goto 2504.97 -238.31 -70.18");
+            Assert.True(WaitFor("subtitle: Grab the ~g~loot.", 90000));
+            return this;
+        }
+
+        /// <summary>In the vault: empties a trolly, leaves, swipes the inner keycards and goes back out through the mantrap.</summary>
+        public Game LootAndLeave()
+        {
+            Grab(Trolly0, BillsyLiamGTA.Common.SHVDN.Minigames.TrollyGrab.Stacks);
+            Play("goto 2493.3 -241.37 -70.37");
+            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
+            Play("press Context");
+            Assert.True(WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
+            Play("press FrontendAccept");
+            Assert.True(WaitFor("subtitle: Enter the ~y~mantrap."));
+            Play("goto 2427.48 -246.97 -71");
+            Assert.True(WaitFor("subtitle: Exit the Casino via the ~y~Staff Lobby."));
+            return this;
         }
 
         /// <summary>Moves the lobby cursor down to a row (0 is Approach) and accepts it.</summary>

@@ -10,7 +10,7 @@ namespace DorbeRex.Tests
 {
     public class VaultTests
     {
-        private const string Trolly0 = "2518.9 -238.63 -71.26", Trolly1 = "2523.6 -232.29 -71.26";
+        private const string Trolly0 = Game.Trolly0, Trolly1 = Game.Trolly1;
 
         private static Game InVault(string model = "mp_m_freemode_01")
         {
@@ -19,14 +19,7 @@ namespace DorbeRex.Tests
             return game;
         }
 
-        private static void Grab(Game game, string trolly, int stacks)
-        {
-            game.Play($"goto {trolly}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to start grabbing."));
-            game.Play("press Context");
-            Assert.True(game.WaitFor("minigame: TrollyGrab started"));
-            for (int i = 0; i < stacks; i++) game.Play("press Attack", "tick");
-        }
+        private static void Grab(Game game, string trolly, int stacks) => game.Grab(trolly, stacks);
 
         private static int Take(Game game) => game.Field<NumberTimerBar>("TakeTimerBar").Value;
 

@@ -72,7 +72,8 @@ namespace BillsyLiamGTA.Common.SHVDN.Ped
             }
         }
 
-        public bool IsRunning => scene != null && Sim.State.Scenes.ContainsKey(scene.Handle) && (scene.Looped || scene.Phase < 1f);
+        /// <summary>A scene runs until it is disposed; once through, it holds its last frame.</summary>
+        public bool IsRunning => scene != null && Sim.State.Scenes.ContainsKey(scene.Handle);
 
         public bool IsFinished => scene != null && !scene.Looped && scene.Phase >= 1f;
 

@@ -1,0 +1,76 @@
+using System.Linq;
+using BillsyLiamGTA.Common.SHVDN.Graphics.TimerBars;
+using GTA;
+using GTA.StandIn;
+using Xunit;
+
+namespace DorbeRex.Tests
+{
+    public class EscapeTests
+    {
+        private const string Exit = "goto 2549.1 -269.45 -59.7", Buyer = "goto -594.14 5299 69.23";
+
+        [Fact]
+        public void Celebrity_escapes_unseen_delivers_once_the_cops_are_lost_and_is_paid_90_percent_truncated()
+        {
+            var game = Game.InLobby();
+            game.CelebrityInVault().LootAndLeave();
+            game.Play(Exit);
+            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
+            Assert.True(game.Printed("wanted: fake level 5"));
+            Assert.True(game.WaitFor("marker: gone"));
+            Assert.True(game.WaitFor("fade: out over 500 ms"));
+            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_ESC_B"));
+            Assert.True(game.WaitFor("player: moved to 981.67 21.92 80.99"));
+            Assert.True(game.WaitFor("subtitle: Lose the Cops."));
+            Assert.Equal(5, Sim.State.Player.Wanted.WantedLevel);
+            Assert.Equal(0, Sim.State.FakeWantedLevel);
+            Assert.True(Sim.State.Player.controlOn);
+            game.Field<NumberTimerBar>("TakeTimerBar").Value = 12345;
+            game.Play(Buyer, "tick 30");
+            Assert.False(game.Printed("Deliver the ~g~loot"));
+            game.Play("wanted 0");
+            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
+            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_DRP3"));
+            Assert.True(game.WaitFor("celebration: HEIST PASSED"));
+            Assert.True(game.WaitFor("celebration: ACTUAL TAKE $12,345"));
+            Assert.True(game.WaitFor("celebration: 90% CUT OF TAKE $11,110"));
+            Assert.True(game.WaitFor("celebration: TOTAL CASH EARNED $11,110"));
+            Assert.True(game.WaitFor("money: 0 -> 11110"));
+            game.Play("tick");
+            Assert.Equal(2, game.Lines.Count(l => l.Contains("blip added: \"Belle's Diamond Casino Heist\"")));
+            game.Play("goto 923.5 47.4 80.1");
+            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to start Belle's Diamond Casino Heist."));
+            game.Play("press Context", "tick 3");
+            Assert.True(game.WaitFor("menu: > Approach:"));
+        }
+
+        [Fact]
+        public void Quit_in_the_vault_cleans_up_and_gives_the_player_back()
+        {
+            var game = Game.InLobby("player_zero");
+            game.Play("tick");
+            game.Ready(1, halloween: false);
+            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            game.Grab(Game.Trolly0, 2);
+            game.Play("quit");
+            Assert.True(game.Printed("blip removed: \"Belle\""));
+            Assert.Equal(7, game.Lines.Count(l => l.Contains("blip removed: \"Loot\"")));
+            Assert.True(game.Printed("timer bar: TAKE removed"));
+            Assert.DoesNotContain(Sim.Entities.Values, e => e is Ped && e != game.Player);
+            Assert.Empty(Sim.State.Cameras);
+            Assert.Empty(Sim.State.Scenes);
+            Assert.Empty(Sim.State.PinnedInteriors);
+            Assert.True(Sim.State.Player.controlOn);
+            Assert.True(game.Player.IsVisible);
+            Assert.False(Sim.State.HudHidden);
+            Assert.Empty(Sim.State.AudioFlags);
+            Assert.Empty(game.Player.Weapons.ammo);
+            Assert.DoesNotContain(game.Player.components.Values, c => c.drawable != 0);
+
+            int printed = game.Lines.Count;
+            game.Driver.Script<ModProcess>().CleanUp();
+            Assert.All(game.Lines.Skip(printed), l => Assert.Contains("music: GTA_ONLINE_STOP_SCORE", l));
+        }
+    }
+}
