@@ -86,6 +86,8 @@ namespace GTA.StandIn
         /// <summary>Starts a fresh game: the player away from the casino and the fixed objects of the casino map.</summary>
         public static void Reset(int? seed = null, IEnumerable<string> missingDlcs = null, Action<string> output = null)
         {
+            // The scripts of a game still running are aborted first, as ScriptHookVDotNet does before it loads scripts again.
+            foreach (Script script in State.Scripts.ToList()) Abort(script);
             State = new GameState();
             foreach (string name in new[] { "mp_m_freemode_01", "mp_f_freemode_01" }) HashKey(name);
             if (seed.HasValue) State.Random = new Random(seed.Value);

@@ -46,6 +46,35 @@ namespace DorbeRex.Tests
         }
 
         [Fact]
+        public void Main_Entrance_waits_out_a_blackout_at_the_exit_and_escapes_alerted_with_five_stars()
+        {
+            var game = Game.InLobby().Ready(2);
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~staff lobby."));
+            game.Play("goto 2525.8 -251.87 -61.29");
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            game.Play("goto 2475 -262 -70.6");
+            game.Keycard();
+            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Play("goto 2427.48 -246.97 -71");
+            Assert.True(game.WaitFor("subtitle: Go to the ~y~vault door."));
+            game.Play("goto 2504.97 -238.31 -70.18");
+            game.PlantAndDetonate().LootAndLeave();
+            Prop box = game.Field<Prop>("PowerBox");
+            game.Play($"goto {BillsyLiamGTA.Common.SHVDN.Elements.Extensions.GetAnimInitialOffsetPosition("ANIM@GANGOPS@HANGER@FUSE_BOX@", "switch_on", box.Position, box.Rotation)}");
+            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to shut off the power."));
+            game.Play("press Context");
+            Assert.True(game.WaitFor("sound: emp_activate"));
+            game.Play(Exit, "wait 3000");
+            Assert.False(game.Printed("HS3F_ALL_ESC"));
+            Assert.True(game.WaitFor("sound: power_on", 121000));
+            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_ESC"));
+            Assert.False(game.Printed("HS3F_ALL_ESC_B"));
+            Assert.True(game.WaitFor("subtitle: Lose the Cops."));
+            Assert.Equal(5, Sim.State.Player.Wanted.WantedLevel);
+            Assert.Equal(5, BillsyLiamGTA.Common.SHVDN.Respawn.ReturnWantedLevel);
+        }
+
+        [Fact]
         public void Quit_in_the_vault_cleans_up_and_gives_the_player_back()
         {
             var game = Game.InLobby("player_zero");

@@ -44,7 +44,6 @@ namespace DorbeRex.Tests
                 }
                 Driver.Run("tick");
             }
-            System.IO.File.WriteAllLines("/tmp/lines.txt", Lines);
             return false;
         }
 
@@ -126,6 +125,37 @@ namespace DorbeRex.Tests
             Assert.True(WaitFor("subtitle: Enter the ~y~mantrap."));
             Play("goto 2427.48 -246.97 -71");
             Assert.True(WaitFor("subtitle: Exit the Casino via the ~y~Staff Lobby."));
+            return this;
+        }
+
+        /// <summary>At the vault door of a loud approach: plants the right then the left charges and detonates from outside the blast radius.</summary>
+        public Game PlantAndDetonate(bool tryInsideFirst = false)
+        {
+            Assert.True(WaitFor("subtitle: Plant the ~g~explosives."));
+            foreach (var (spot, charges) in new[] { ("2506.12 -240.71 -70.18", new[] { "first", "next", "final" }), ("2503.48 -240.91 -70.18", new[] { "first", "final" }) })
+            {
+                Play($"goto {spot}");
+                Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to plant explosives"));
+                Play("press Context");
+                foreach (string charge in charges)
+                {
+                    Assert.True(WaitFor($"help: Press ~INPUT_ATTACK~ to plant the {charge} explosive."));
+                    Play("press Attack");
+                }
+                Assert.True(WaitFor("player: outfit"));
+            }
+            Assert.True(WaitFor("radius 8"));
+            Assert.True(WaitFor("subtitle: Leave the ~r~blast radius."));
+            if (tryInsideFirst)
+            {
+                Play("press Context", "tick 30");
+                Assert.False(Printed("effect: cut_hs3f_exp_vault"));
+            }
+            Play("goto 2504.97 -225 -70.18");
+            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to detonate the explosives."));
+            Play("press Context");
+            Assert.True(WaitFor("effect: cut_hs3f_exp_vault"));
+            Assert.True(WaitFor("subtitle: Grab the ~g~loot."));
             return this;
         }
 

@@ -65,29 +65,8 @@ namespace DorbeRex.Tests
             game.Play("goto 2427.48 -246.97 -71");
             Assert.True(game.WaitFor("subtitle: Go through the mantrap."));
             game.Play("goto 2504.97 -238.31 -70.18");
-            Assert.True(game.WaitFor("subtitle: Plant the ~g~explosives."));
-            foreach (var (spot, charges) in new[] { ("2506.12 -240.71 -70.18", new[] { "first", "next", "final" }), ("2503.48 -240.91 -70.18", new[] { "first", "final" }) })
-            {
-                game.Play($"goto {spot}");
-                Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to plant explosives"));
-                game.Play("press Context");
-                foreach (string charge in charges)
-                {
-                    Assert.True(game.WaitFor($"help: Press ~INPUT_ATTACK~ to plant the {charge} explosive."));
-                    game.Play("press Attack");
-                }
-                Assert.True(game.WaitFor("player: outfit"));
-            }
+            game.PlantAndDetonate(tryInsideFirst: true);
             Assert.Equal(82, game.Player.components[5].drawable);
-            Assert.True(game.WaitFor("radius 8"));
-            Assert.True(game.WaitFor("subtitle: Leave the ~r~blast radius."));
-            game.Play("press Context", "tick 30");
-            Assert.False(game.Printed("effect: cut_hs3f_exp_vault"));
-            game.Play("goto 2504.97 -225 -70.18");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to detonate the explosives."));
-            game.Play("press Context");
-            Assert.True(game.WaitFor("effect: cut_hs3f_exp_vault"));
-            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
             Assert.False(game.Field<GTA.Prop>("VaultDoor").IsVisible);
         }
 
