@@ -16,13 +16,13 @@ namespace DorbeRex.Tests
             var game = Game.InLobby();
             game.CelebrityInVault().LootAndLeave();
             game.Play(Exit);
-            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
+            game.Expect("sound: CHECKPOINT_PERFECT");
             Assert.True(game.Printed("wanted: fake level 5"));
-            Assert.True(game.WaitFor("marker: gone"));
-            Assert.True(game.WaitFor("fade: out over 500 ms"));
-            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_ESC_B"));
-            Assert.True(game.WaitFor("player: moved to 981.67 21.92 80.99"));
-            Assert.True(game.WaitFor("subtitle: Lose the Cops."));
+            game.Expect("marker: gone",
+                "fade: out over 500 ms",
+                "cutscene: started HS3F_ALL_ESC_B",
+                "player: moved to 981.67 21.92 80.99",
+                "subtitle: Lose the Cops.");
             Assert.Equal(5, Sim.State.Player.Wanted.WantedLevel);
             Assert.Equal(0, Sim.State.FakeWantedLevel);
             Assert.True(Sim.State.Player.controlOn);
@@ -30,46 +30,46 @@ namespace DorbeRex.Tests
             game.Play(Buyer, "tick 30");
             Assert.False(game.Printed("Deliver the ~g~loot"));
             game.Play("wanted 0");
-            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
-            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_DRP3"));
-            Assert.True(game.WaitFor("celebration: HEIST PASSED"));
-            Assert.True(game.WaitFor("celebration: ACTUAL TAKE $12,345"));
-            Assert.True(game.WaitFor("celebration: 90% CUT OF TAKE $11,110"));
-            Assert.True(game.WaitFor("celebration: TOTAL CASH EARNED $11,110"));
-            Assert.True(game.WaitFor("money: 0 -> 11110"));
+            game.Expect("sound: CHECKPOINT_PERFECT",
+                "cutscene: started HS3F_ALL_DRP3",
+                "celebration: HEIST PASSED",
+                "celebration: ACTUAL TAKE $12,345",
+                "celebration: 90% CUT OF TAKE $11,110",
+                "celebration: TOTAL CASH EARNED $11,110",
+                "money: 0 -> 11110");
             game.Play("tick");
             Assert.Equal(2, game.Lines.Count(l => l.Contains("blip added: \"Belle's Diamond Casino Heist\"")));
             game.Play("goto 923.5 47.4 80.1");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to start Belle's Diamond Casino Heist."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to start Belle's Diamond Casino Heist.");
             game.Play("press Context", "tick 3");
-            Assert.True(game.WaitFor("menu: > Approach:"));
+            game.Expect("menu: > Approach:");
         }
 
         [Fact]
         public void Main_Entrance_waits_out_a_blackout_at_the_exit_and_escapes_alerted_with_five_stars()
         {
             var game = Game.InLobby().Ready(2);
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~staff lobby."));
+            game.Expect("subtitle: Go to the ~y~staff lobby.");
             game.Play("goto 2525.8 -251.87 -61.29");
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            game.Expect("subtitle: Go to the ~y~basement.");
             game.Play("goto 2475 -262 -70.6");
             game.Keycard();
-            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Expect("subtitle: Enter the ~y~mantrap.");
             game.Play("goto 2427.48 -246.97 -71");
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~vault door."));
+            game.Expect("subtitle: Go to the ~y~vault door.");
             game.Play("goto 2504.97 -238.31 -70.18");
             game.PlantAndDetonate().LootAndLeave();
             Prop box = game.Field<Prop>("PowerBox");
             game.Play($"goto {BillsyLiamGTA.Common.SHVDN.Elements.Extensions.GetAnimInitialOffsetPosition("ANIM@GANGOPS@HANGER@FUSE_BOX@", "switch_on", box.Position, box.Rotation)}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to shut off the power."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to shut off the power.");
             game.Play("press Context");
-            Assert.True(game.WaitFor("sound: emp_activate"));
+            game.Expect("sound: emp_activate");
             game.Play(Exit, "wait 3000");
             Assert.False(game.Printed("HS3F_ALL_ESC"));
             Assert.True(game.WaitFor("sound: power_on", 121000));
-            Assert.True(game.WaitFor("cutscene: started HS3F_ALL_ESC"));
+            game.Expect("cutscene: started HS3F_ALL_ESC");
             Assert.False(game.Printed("HS3F_ALL_ESC_B"));
-            Assert.True(game.WaitFor("subtitle: Lose the Cops."));
+            game.Expect("subtitle: Lose the Cops.");
             Assert.Equal(5, Sim.State.Player.Wanted.WantedLevel);
             Assert.Equal(5, BillsyLiamGTA.Common.SHVDN.Respawn.ReturnWantedLevel);
         }
@@ -80,7 +80,7 @@ namespace DorbeRex.Tests
             var game = Game.InLobby("player_zero");
             game.Play("tick");
             game.Ready(1, halloween: false);
-            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            game.Expect("subtitle: Grab the ~g~loot.");
             game.Grab(Game.Trolly0, 2);
             game.Play("quit");
             Assert.True(game.Printed("blip removed: \"Belle\""));

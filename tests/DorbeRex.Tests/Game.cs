@@ -47,9 +47,14 @@ namespace DorbeRex.Tests
             return false;
         }
 
-        public bool Printed(string text) => Lines.Any(l => l.Contains(text));
+        /// <summary>Waits for each text to be printed, in order.</summary>
+        public Game Expect(params string[] texts)
+        {
+            foreach (string text in texts) Assert.True(WaitFor(text), $"not printed: {text}");
+            return this;
+        }
 
-        public string Last(string kind) => Lines.LastOrDefault(l => l.Contains($"] {kind}:"));
+        public bool Printed(string text) => Lines.Any(l => l.Contains(text));
 
         public GTA.Ped Player => Sim.State.Player.Character;
 
@@ -75,24 +80,20 @@ namespace DorbeRex.Tests
             (T)typeof(ModProcess).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Driver.Script<ModProcess>());
 
         /// <summary>At the outer keypad 0 (in the vault's interior): gets in position, then swipes or backs out.</summary>
-        public Game Keycard(string input = "FrontendAccept")
-        {
-            Play("goto 2465.1 -281.62 -70.365");
-            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
-            Play("press Context");
-            Assert.True(WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
-            return Play($"press {input}");
-        }
+        public Game Keycard(string input = "FrontendAccept") => Play("goto 2465.1 -281.62 -70.365").Swipe(input);
+
+        /// <summary>At a keypad: gets in position, then swipes (FrontendAccept) or backs out (FrontendCancel).</summary>
+        public Game Swipe(string input = "FrontendAccept") =>
+            Expect("help: Press ~INPUT_CONTEXT~ to get in position").Play("press Context")
+                .Expect("To back out press ~INPUT_FRONTEND_CANCEL~.").Play($"press {input}");
 
         public const string Trolly0 = "2518.9 -238.63 -71.26", Trolly1 = "2523.6 -232.29 -71.26";
 
         /// <summary>At a vault trolly: starts grabbing and grabs that many stacks.</summary>
         public Game Grab(string trolly, int stacks)
         {
-            Play($"goto {trolly}");
-            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to start grabbing."));
-            Play("press Context");
-            Assert.True(WaitFor("minigame: TrollyGrab started"));
+            Play($"goto {trolly}").Expect("help: Press ~INPUT_CONTEXT~ to start grabbing.");
+            Play("press Context").Expect("minigame: TrollyGrab started");
             for (int i = 0; i < stacks; i++) Play("press Attack", "tick");
             return this;
         }
@@ -100,66 +101,42 @@ namespace DorbeRex.Tests
         /// <summary>Celebrity from Ready to the open vault, by the shortest way.</summary>
         public Game CelebrityInVault()
         {
-            Ready(4);
-            Assert.True(WaitFor("subtitle: Go to the ~y~basement."));
-            Play("goto 2475 -262 -70.6");
-            Assert.True(WaitFor("blip removed: \"Stairs\""));
-            Keycard();
-            Assert.True(WaitFor("subtitle: Enter the ~y~mantrap."));
-            Play("goto 2427.48 -246.97 -71");
-            Assert.True(WaitFor("subtitle: Go to the ~y~vault door."));
-            Play("goto 2504.97 -238.31 -70.18");
-            Assert.True(WaitFor("subtitle: Grab the ~g~loot.", 90000));
-            return this;
+            Ready(4).Expect("subtitle: Go to the ~y~basement.");
+            Play("goto 2475 -262 -70.6").Expect("blip removed: \"Stairs\"");
+            Keycard().Expect("subtitle: Enter the ~y~mantrap.");
+            Play("goto 2427.48 -246.97 -71").Expect("subtitle: Go to the ~y~vault door.");
+            return Play("goto 2504.97 -238.31 -70.18").Expect("subtitle: Grab the ~g~loot.");
         }
 
         /// <summary>In the vault: empties a trolly, leaves, swipes the inner keycards and goes back out through the mantrap.</summary>
         public Game LootAndLeave()
         {
             Grab(Trolly0, BillsyLiamGTA.Common.SHVDN.Minigames.TrollyGrab.Stacks);
-            Play("goto 2493.3 -241.37 -70.37");
-            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
-            Play("press Context");
-            Assert.True(WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
-            Play("press FrontendAccept");
-            Assert.True(WaitFor("subtitle: Enter the ~y~mantrap."));
-            Play("goto 2427.48 -246.97 -71");
-            Assert.True(WaitFor("subtitle: Exit the Casino via the ~y~Staff Lobby."));
-            return this;
+            Play("goto 2493.3 -241.37 -70.37").Swipe().Expect("subtitle: Enter the ~y~mantrap.");
+            return Play("goto 2427.48 -246.97 -71").Expect("subtitle: Exit the Casino via the ~y~Staff Lobby.");
         }
 
         /// <summary>At the vault door of a loud approach: plants the right then the left charges and detonates from outside the blast radius.</summary>
         public Game PlantAndDetonate(bool tryInsideFirst = false)
         {
-            Assert.True(WaitFor("subtitle: Plant the ~g~explosives."));
+            Expect("subtitle: Plant the ~g~explosives.");
             foreach (var (spot, charges) in new[] { ("2506.12 -240.71 -70.18", new[] { "first", "next", "final" }), ("2503.48 -240.91 -70.18", new[] { "first", "final" }) })
             {
-                Play($"goto {spot}");
-                Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to plant explosives"));
-                Play("press Context");
-                foreach (string charge in charges)
-                {
-                    Assert.True(WaitFor($"help: Press ~INPUT_ATTACK~ to plant the {charge} explosive."));
-                    Play("press Attack");
-                }
-                Assert.True(WaitFor("player: outfit"));
+                Play($"goto {spot}").Expect("help: Press ~INPUT_CONTEXT~ to plant explosives").Play("press Context");
+                foreach (string charge in charges) Expect($"help: Press ~INPUT_ATTACK~ to plant the {charge} explosive.").Play("press Attack");
+                Expect("player: outfit");
             }
-            Assert.True(WaitFor("radius 8"));
-            Assert.True(WaitFor("subtitle: Leave the ~r~blast radius."));
+            Expect("radius 8", "subtitle: Leave the ~r~blast radius.");
             if (tryInsideFirst)
             {
                 Play("press Context", "tick 30");
                 Assert.False(Printed("effect: cut_hs3f_exp_vault"));
             }
-            Play("goto 2504.97 -225 -70.18");
-            Assert.True(WaitFor("help: Press ~INPUT_CONTEXT~ to detonate the explosives."));
-            Play("press Context");
-            Assert.True(WaitFor("effect: cut_hs3f_exp_vault"));
-            Assert.True(WaitFor("subtitle: Grab the ~g~loot."));
-            return this;
+            Play("goto 2504.97 -225 -70.18").Expect("help: Press ~INPUT_CONTEXT~ to detonate the explosives.");
+            return Play("press Context").Expect("effect: cut_hs3f_exp_vault", "subtitle: Grab the ~g~loot.");
         }
 
-        /// <summary>Moves the lobby cursor down to a row (0 is Approach) and accepts it.</summary>
+        /// <summary>Moves the lobby cursor down that many rows, then slides the row right that many times.</summary>
         public Game Select(int row, int right = 0)
         {
             for (int i = 0; i < row; i++) Play("press FrontendDown", "tick");

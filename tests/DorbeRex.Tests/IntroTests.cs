@@ -18,7 +18,7 @@ namespace DorbeRex.Tests
         public void Each_approach_plays_its_intro_and_reaches_its_first_objective(int approach, string cutscene, string objective)
         {
             var game = Game.InLobby().Ready(approach);
-            Assert.True(game.WaitFor($"subtitle: {objective}"));
+            game.Expect($"subtitle: {objective}");
             Assert.True(game.Printed("blip added: \"Belle\""));
             Assert.True(game.Printed($"cutscene: started {cutscene}"));
             Assert.True(game.Printed($"cutscene: ended {cutscene}"));
@@ -35,7 +35,7 @@ namespace DorbeRex.Tests
         public void Halloween_brings_zombies_the_inferno_music_and_the_night()
         {
             var game = Game.InLobby().Ready(2, halloween: true);
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~staff lobby."));
+            game.Expect("subtitle: Go to the ~y~staff lobby.");
             Assert.True(game.Printed("music: SMG_MP_INFERNO_START_MUSIC"));
             Assert.True(game.Printed("celebration: HEIST | Belle's Diamond Casino Heist | HALLOWEEN"));
             Assert.Equal(21, Sim.State.ClockHour);
@@ -67,7 +67,7 @@ namespace DorbeRex.Tests
         public void Cabinet_models_decide_their_minigame()
         {
             var game = Game.InLobby().Ready(4);
-            Assert.True(game.WaitFor("loading: Loading Cutscene"));
+            game.Expect("loading: Loading Cutscene");
             var cabinets = game.Field<List<Prop>>("Cabinets");
             var minigames = game.Field<List<BaseMinigame>>("Minigames");
             Assert.Equal(42, cabinets.Count);

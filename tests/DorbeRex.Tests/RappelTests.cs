@@ -9,7 +9,7 @@ namespace DorbeRex.Tests
         private static Game OnTheRopes()
         {
             var game = Game.InLobby().Ready(0);
-            Assert.True(game.WaitFor("subtitle: Rappel down the ~y~elevator shaft."));
+            game.Expect("subtitle: Rappel down the ~y~elevator shaft.");
             game.Play("tick 3");
             return game;
         }
@@ -27,10 +27,9 @@ namespace DorbeRex.Tests
             Assert.InRange(game.Player.Position.Z, -79.9f, -73.4f);
             Assert.InRange(cam.FieldOfView, 27.27f, 37.55f);
             Assert.True(cam.IsShaking);
-            Assert.True(game.WaitFor("cutscene: started HS3F_MUL_RP2"));
+            game.Expect("cutscene: started HS3F_MUL_RP2");
             Assert.Equal(-80f, game.Player.Position.Z);
-            Assert.True(game.WaitFor("player: moved to 2516.9 -267 -58.72"));
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            game.Expect("player: moved to 2516.9 -267 -58.72", "subtitle: Go to the ~y~basement.");
         }
 
         [Fact]
@@ -39,7 +38,7 @@ namespace DorbeRex.Tests
             var game = OnTheRopes();
             Rappelling player = game.Field<Rappelling[]>("Rappels")[0];
             Camera cam = player.Cam;
-            Assert.True(game.WaitFor("cutscene: started HS3F_MUL_RP2"));
+            game.Expect("cutscene: started HS3F_MUL_RP2");
             Assert.Null(game.Field<Rappelling[]>("Rappels")[0]);
             Assert.Empty(Sim.State.Ropes);
             Assert.False(cam.Exists());

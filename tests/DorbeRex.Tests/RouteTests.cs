@@ -9,32 +9,29 @@ namespace DorbeRex.Tests
         public void Celebrity_goes_down_through_the_keycards_and_the_mantrap_to_the_vault_cutscene()
         {
             var game = Game.InLobby().Ready(4);
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
-            Assert.True(game.WaitFor("blip added: \"Stairs\""));
+            game.Expect("subtitle: Go to the ~y~basement.", "blip added: \"Stairs\"");
             game.Play("goto 2475 -262 -70.6");
-            Assert.True(game.WaitFor("blip removed: \"Stairs\""));
+            game.Expect("blip removed: \"Stairs\"");
             game.Keycard("FrontendCancel");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to get in position");
             Assert.Empty(Sim.State.Doors);
             Assert.True(Sim.State.Player.controlOn);
             game.Play("press Context");
-            Assert.True(game.WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
+            game.Expect("To back out press ~INPUT_FRONTEND_CANCEL~.");
             game.Play("press FrontendAccept");
-            Assert.True(game.WaitFor("sound: Keycard_Success"));
-            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Expect("sound: Keycard_Success", "subtitle: Enter the ~y~mantrap.");
             Assert.All(Sim.State.Doors.Values, d => Assert.Equal(0, d.state));
             Assert.Equal(4, Sim.State.Doors.Count);
             game.Play("goto 2440 -250 -71");
-            Assert.True(game.WaitFor("subtitle: Go through the mantrap."));
+            game.Expect("subtitle: Go through the mantrap.");
             game.Play("goto 2427.48 -246.97 -71");
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~vault door."));
+            game.Expect("subtitle: Go to the ~y~vault door.");
             Assert.Empty(BillsyLiamGTA.Common.SHVDN.Ped.EnemyHandler.ToList());
             game.Play("goto 2504.97 -238.31 -70.18");
-            Assert.True(game.WaitFor("subtitle: Wait for ~b~Belle ~w~to reach the ~y~vault."));
+            game.Expect("subtitle: Wait for ~b~Belle ~w~to reach the ~y~vault.");
             Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT", 11000));
             Assert.All(Sim.State.Doors.Values, d => Assert.Equal(1, d.state));
-            Assert.True(game.WaitFor("cutscene: started HS3F_MUL_VLT"));
-            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            game.Expect("cutscene: started HS3F_MUL_VLT", "subtitle: Grab the ~g~loot.");
             Assert.True(game.Field<GTA.Prop>("VaultDoor").IsPositionFrozen);
         }
 
@@ -42,28 +39,24 @@ namespace DorbeRex.Tests
         public void Main_Entrance_passes_through_the_staff_lobby_to_the_basement()
         {
             var game = Game.InLobby().Ready(2);
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~staff lobby."));
-            Assert.True(game.WaitFor("marker: shown type 1 at 2525.8 -251.87 -61.29"));
+            game.Expect("subtitle: Go to the ~y~staff lobby.", "marker: shown type 1 at 2525.8 -251.87 -61.29");
             game.Play("goto 2525.8 -251.87 -61.29");
-            Assert.True(game.WaitFor("sound: CHECKPOINT_PERFECT"));
-            Assert.True(game.WaitFor("fade: out over 500 ms"));
-            Assert.True(game.WaitFor("player: moved to 2525.79 -255.57 -60.33"));
-            Assert.True(game.WaitFor("fade: in over 500 ms"));
+            game.Expect("sound: CHECKPOINT_PERFECT", "fade: out over 500 ms", "player: moved to 2525.79 -255.57 -60.33", "fade: in over 500 ms");
             Assert.True(Sim.State.Player.controlOn);
-            Assert.True(game.WaitFor("subtitle: Go to the ~y~basement."));
+            game.Expect("subtitle: Go to the ~y~basement.");
             game.Play("goto 2475 -262 -70.6");
-            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
+            game.Expect("subtitle: Go to one of the ~g~keypads.");
         }
 
         [Fact]
         public void Sewer_plants_both_charges_and_detonates_only_outside_the_blast_radius()
         {
             var game = Game.InLobby().Ready(3);
-            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
+            game.Expect("subtitle: Go to one of the ~g~keypads.");
             game.Keycard();
-            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Expect("subtitle: Enter the ~y~mantrap.");
             game.Play("goto 2427.48 -246.97 -71");
-            Assert.True(game.WaitFor("subtitle: Go through the mantrap."));
+            game.Expect("subtitle: Go through the mantrap.");
             game.Play("goto 2504.97 -238.31 -70.18");
             game.PlantAndDetonate(tryInsideFirst: true);
             Assert.Equal(82, game.Player.components[5].drawable);

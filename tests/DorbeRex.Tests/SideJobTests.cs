@@ -16,7 +16,7 @@ namespace DorbeRex.Tests
         private static Game InCasino(int approach = 1, bool halloween = false)
         {
             var game = Game.InLobby().Ready(approach, halloween);
-            Assert.True(game.WaitFor("subtitle: "));
+            game.Expect("subtitle: ");
             game.Play("tick 3");
             return game;
         }
@@ -31,25 +31,22 @@ namespace DorbeRex.Tests
         {
             var game = InCasino();
             game.Play("goto 2525.2 -279.6 -58.93");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to open the door."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to open the door.");
             game.Play("press Context");
-            Assert.True(game.WaitFor("sound: cash_room_door_button"));
-            Assert.True(game.WaitFor("sound: cash_room_door_open"));
+            game.Expect("sound: cash_room_door_button", "sound: cash_room_door_open");
             game.Play("wait 10100");
             Assert.Equal(100f, CashRoomDoor.Heading, 1);
             int opened = Sim.State.GameTime;
-            Assert.True(game.WaitFor("sound: cash_room_door_close_end"));
+            game.Expect("sound: cash_room_door_close_end");
             Assert.InRange(Sim.State.GameTime - opened, 8000, 10500);
             Assert.True(Sim.State.Player.controlOn);
             game.Play("wait 10100");
             Assert.Equal(180f, CashRoomDoor.Heading, 1);
 
             game.Play("goto 2522.95 -286.38 -58.41");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to open the door."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to open the door.");
             game.Play("press Context");
-            Assert.True(game.WaitFor("sound: cash_room_door_button"));
-            Assert.True(game.WaitFor("sound: cash_room_door_open"));
-            Assert.True(game.WaitFor("sound: cash_room_door_close_end"));
+            game.Expect("sound: cash_room_door_button", "sound: cash_room_door_open", "sound: cash_room_door_close_end");
             game.Play("wait 10100");
             Assert.Equal(180f, CashRoomDoor.Heading, 1);
         }
@@ -60,7 +57,7 @@ namespace DorbeRex.Tests
             var game = InCasino();
             game.Field<Prop>("ExitDailyStorageButton").Position = new Vector3(2525.2f, -279.1f, -58.93f);
             game.Play("goto 2525.2 -279.6 -58.93");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to open the door."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to open the door.");
             game.Play("press Context", "tick 2");
             Assert.True(game.Field<bool>("ExitingCashRoomVault"));
             Assert.True(game.Field<int>("CashRoomPushButtonIndex") >= 7);
@@ -74,20 +71,20 @@ namespace DorbeRex.Tests
             var take = game.Field<BillsyLiamGTA.Common.SHVDN.Graphics.TimerBars.NumberTimerBar>("TakeTimerBar");
             Prop lockbox = PropOf(minigames.OfType<Lockbox>().First(l => l.Pattern == 2));
             game.Play($"goto {lockbox.Position}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to crack the lockbox."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to crack the lockbox.");
             game.Play("press Context", "tick", "press FrontendUp", "tick", "press FrontendLeft", "tick", "press FrontendUp", "tick",
                 "press FrontendDown", "tick", "press FrontendLeft", "tick", "press FrontendRight", "tick");
-            Assert.True(game.WaitFor("minigame: Lockbox hands over $20,000"));
+            game.Expect("minigame: Lockbox hands over $20,000");
             Assert.Equal(20000, take.Value);
             game.Play("tick 2");
             Assert.Null(Sim.State.HelpText);
 
             Prop artwork = PropOf(minigames.OfType<Artwork>().First());
             game.Play($"goto {artwork.Position}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to cut the painting."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to cut the painting.");
             game.Play("press Context", "tick");
             for (int i = 0; i < 4; i++) game.Play("press Attack", "tick");
-            Assert.True(game.WaitFor("minigame: Artwork hands over $50,000"));
+            game.Expect("minigame: Artwork hands over $50,000");
             Assert.Equal(70000, take.Value);
             game.Play("press Context", "tick 3");
             Assert.Single(game.Lines, l => l.Contains("Artwork started"));
@@ -102,21 +99,21 @@ namespace DorbeRex.Tests
             for (int i = 0; i < 3; i++)
             {
                 game.Play($"goto {spots[i]}");
-                Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to hack the fingerprint scanner."));
+                game.Expect("help: Press ~INPUT_CONTEXT~ to hack the fingerprint scanner.");
                 game.Play("press Context", "tick");
                 string started = game.Lines.Last(l => l.Contains($"scanner {i} Heist started"));
                 int target = int.Parse(started.Split(new[] { "match print " }, System.StringSplitOptions.None)[1].Split(' ')[0]) - 1;
                 if (i == 0)
                 {
                     game.Play($"press {(target == 0 ? "FrontendRight" : "FrontendLeft")}", "tick", "press FrontendAccept", "tick");
-                    Assert.True(game.WaitFor("scanner 0 wrong print"));
+                    game.Expect("scanner 0 wrong print");
                     game.Play($"press {(target == 0 ? "FrontendLeft" : "FrontendRight")}", "tick");
                 }
                 for (int r = 0; r < target; r++) game.Play("press FrontendRight", "tick");
                 game.Play("press FrontendAccept", "tick 2");
-                Assert.True(game.WaitFor($"scanner {i} passed"));
+                game.Expect($"scanner {i} passed");
                 Assert.False(scanners[i].CanBeUsed);
-                Assert.True(game.WaitFor($"timer bar: THERMAL CHARGES {2 - i}"));
+                game.Expect($"timer bar: THERMAL CHARGES {2 - i}");
             }
             Assert.True(game.Printed("THERMAL CHARGES 0 number rgb(255,0,0)"));
             Assert.Equal(FingerprintScannerType.Concierge, scanners[0].Type);
@@ -131,9 +128,9 @@ namespace DorbeRex.Tests
             Prop box = game.Field<Prop>("PowerBox");
             Vector3 spot = Extensions.GetAnimInitialOffsetPosition("ANIM@GANGOPS@HANGER@FUSE_BOX@", "switch_on", box.Position, box.Rotation);
             game.Play($"goto {spot}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to shut off the power."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to shut off the power.");
             game.Play("press Context");
-            Assert.True(game.WaitFor("sound: emp_activate"));
+            game.Expect("sound: emp_activate");
             Assert.True(Sim.State.Blackout);
             Assert.Equal("Casino_Lightsoff", Sim.State.Timecycle);
             Assert.True(Sim.State.Player.controlOn);
@@ -149,9 +146,7 @@ namespace DorbeRex.Tests
             var game = InCasino();
             Assert.False(EnemyHandler.IsAlerted);
             game.Play("goto 2535.1 -268 -58.72");
-            Assert.True(game.WaitFor("guards: alerted by the guard at 2535.1 -272.05"));
-            Assert.True(game.WaitFor("music: MP_CHF_ACTION"));
-            Assert.True(game.WaitFor("sound: AZ_H3_Casino_Alarm_Zone_02_Interior on"));
+            game.Expect("guards: alerted by the guard at 2535.1 -272.05", "music: MP_CHF_ACTION", "sound: AZ_H3_Casino_Alarm_Zone_02_Interior on");
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace DorbeRex.Tests
         private static Game InVault(string model = "mp_m_freemode_01")
         {
             var game = Game.InLobby(model).Ready(1);
-            Assert.True(game.WaitFor("subtitle: Grab the ~g~loot."));
+            game.Expect("subtitle: Grab the ~g~loot.");
             return game;
         }
 
@@ -27,12 +27,12 @@ namespace DorbeRex.Tests
         public void Lucky_loots_leaves_the_vault_and_swipes_the_inner_keycards()
         {
             var game = InVault();
-            Assert.True(game.WaitFor("timer bar: TIME 3:59"));
+            game.Expect("timer bar: TIME 3:59");
             Assert.Equal(7, game.Lines.Count(l => l.Contains("blip added: \"Loot\"")));
             Grab(game, Trolly0, TrollyGrab.Stacks);
-            Assert.True(game.WaitFor("trolly empty"));
+            game.Expect("trolly empty");
             Assert.True(Sim.State.Player.controlOn);
-            Assert.True(game.WaitFor("subtitle: Continue ~g~looting ~w~or leave the ~y~vault."));
+            game.Expect("subtitle: Continue ~g~looting ~w~or leave the ~y~vault.");
             Grab(game, Trolly1, 3);
             game.Play("press FrontendCancel", "tick");
             Assert.True(Sim.State.Player.controlOn);
@@ -40,15 +40,14 @@ namespace DorbeRex.Tests
             Assert.Equal(grabbed, Take(game));
             Assert.True(grabbed > 0);
             game.Play("goto 2493.3 -241.37 -70.37");
-            Assert.True(game.WaitFor("timer bar: TIME removed"));
-            Assert.True(game.WaitFor("help: If you re-enter the vault the nerve agent will be released and the alarms will be triggered."));
-            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to get in position"));
+            game.Expect("timer bar: TIME removed",
+                "help: If you re-enter the vault the nerve agent will be released and the alarms will be triggered.",
+                "subtitle: Go to one of the ~g~keypads.",
+                "help: Press ~INPUT_CONTEXT~ to get in position");
             game.Play("press Context");
-            Assert.True(game.WaitFor("To back out press ~INPUT_FRONTEND_CANCEL~."));
+            game.Expect("To back out press ~INPUT_FRONTEND_CANCEL~.");
             game.Play("press FrontendAccept");
-            Assert.True(game.WaitFor("sound: Keycard_Success"));
-            Assert.True(game.WaitFor("subtitle: Enter the ~y~mantrap."));
+            game.Expect("sound: Keycard_Success", "subtitle: Enter the ~y~mantrap.");
         }
 
         [Fact]
@@ -66,10 +65,9 @@ namespace DorbeRex.Tests
         {
             var game = InVault();
             game.Play("wait 229000");
-            Assert.True(game.WaitFor("timer bar: TIME 0:10 title rgb(224,50,50)"));
+            game.Expect("timer bar: TIME 0:10 title rgb(224,50,50)");
             Assert.True(game.WaitFor("help: The nerve agent has been released, leave the vault.", 12000));
-            Assert.True(game.WaitFor("effect: scr_ch_finale_poison_gas"));
-            Assert.True(game.WaitFor("effect: scr_ch_finale_vault_haze"));
+            game.Expect("effect: scr_ch_finale_poison_gas", "effect: scr_ch_finale_vault_haze");
             game.Play("wait 9000");
             Assert.Equal("spectator6", Sim.State.Timecycle);
             Assert.True(game.Player.HealthFloat < 200f);
@@ -84,11 +82,10 @@ namespace DorbeRex.Tests
             var game = InVault();
             Grab(game, Trolly0, TrollyGrab.Stacks);
             game.Play("goto 2493.3 -241.37 -70.37");
-            Assert.True(game.WaitFor("subtitle: Go to one of the ~g~keypads."));
+            game.Expect("subtitle: Go to one of the ~g~keypads.");
             Assert.False(game.Printed("AZ_H3_Casino_Alarm_Zone_02_Interior on"));
             game.Play($"goto {Trolly1}");
-            Assert.True(game.WaitFor("sound: AZ_H3_Casino_Alarm_Zone_02_Interior on"));
-            Assert.True(game.WaitFor("effect: scr_ch_finale_vault_haze"));
+            game.Expect("sound: AZ_H3_Casino_Alarm_Zone_02_Interior on", "effect: scr_ch_finale_vault_haze");
         }
 
         [Fact]
@@ -98,11 +95,11 @@ namespace DorbeRex.Tests
             var lockbox = game.Field<List<BaseMinigame>>("Minigames").OfType<Lockbox>().First(l => l.Pattern == 1);
             Prop cabinet = (Prop)typeof(BaseMinigame).GetField("prop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(lockbox);
             game.Play($"goto {cabinet.Position}");
-            Assert.True(game.WaitFor("help: Press ~INPUT_CONTEXT~ to crack the lockbox."));
+            game.Expect("help: Press ~INPUT_CONTEXT~ to crack the lockbox.");
             game.Play("press Context", "tick", "press FrontendLeft", "tick", "press FrontendRight", "tick", "press FrontendUp", "tick");
-            Assert.True(game.WaitFor("minigame: Lockbox hands over $15,000"));
+            game.Expect("minigame: Lockbox hands over $15,000");
             Grab(game, Trolly0, 1);
-            Assert.True(game.WaitFor("minigame: TrollyGrab hands over $"));
+            game.Expect("minigame: TrollyGrab hands over $");
             string stack = game.Lines.Last(l => l.Contains("TrollyGrab hands over $")).Split('$')[1].Replace(",", "");
             Assert.Equal(15000 + int.Parse(stack), Take(game));
         }
@@ -114,7 +111,7 @@ namespace DorbeRex.Tests
             game.Play($"shoot {game.Player.Position}", "tick 3");
             Assert.False(game.Printed("effect: scr_heist_ornate_banknotes"));
             Grab(game, Trolly0, TrollyGrab.Stacks);
-            Assert.True(game.WaitFor("trolly empty"));
+            game.Expect("trolly empty");
             game.Play("tick 3");
             Assert.False(game.Printed("effect: scr_heist_ornate_banknotes"));
             game.Play($"shoot {game.Player.Position}", "tick 3");
