@@ -26,8 +26,8 @@ namespace GTA.StandIn
         {
             public int Handle;
             public Vector3 Position, Rotation;
-            public float Phase, Rate = 1f;
-            public bool Looped, Hold;
+            public float Phase;
+            public bool Looped;
             public readonly List<(Entity entity, string dict, string clip)> Members = new List<(Entity, string, string)>();
         }
 
@@ -310,7 +310,7 @@ namespace GTA.StandIn
 
             foreach (Scene scene in s.Scenes.Values)
             {
-                scene.Phase += scene.Rate * FrameMs / 2000f;
+                scene.Phase += FrameMs / 2000f;
                 if (scene.Phase >= 1f) scene.Phase = scene.Looped ? scene.Phase - 1f : 1f;
                 foreach (var member in scene.Members) member.entity.position = scene.Position;
             }
