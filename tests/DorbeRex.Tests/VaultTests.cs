@@ -61,7 +61,7 @@ namespace DorbeRex.Tests
         }
 
         [Fact]
-        public void The_countdown_ends_in_red_and_releases_the_nerve_agent_until_the_player_leaves()
+        public void The_countdown_ends_in_red_and_the_nerve_agent_kills_until_the_player_leaves()
         {
             var game = InVault();
             game.Play("wait 229000");
@@ -71,6 +71,9 @@ namespace DorbeRex.Tests
             game.Play("wait 9000");
             Assert.Equal("spectator6", Sim.State.Timecycle);
             Assert.True(game.Player.HealthFloat < 200f);
+            Assert.True(game.WaitFor("player: respawned", 150000));
+            game.Expect("player: moved to 2508.85 -238.37 -70.75");
+            Assert.Equal(0, Sim.State.Player.Wanted.WantedLevel);
             game.Play("goto 2493.3 -241.37 -70.37", "tick");
             Assert.Null(Sim.State.Timecycle);
             Assert.False(Sim.State.GameplayCamShaking);
