@@ -86,7 +86,10 @@ namespace DorbeRex.Tests
             Assert.True(game.Printed("blip removed: \"Belle\""));
             Assert.Equal(7, game.Lines.Count(l => l.Contains("blip removed: \"Loot\"")));
             Assert.True(game.Printed("timer bar: TAKE removed"));
-            Assert.DoesNotContain(Sim.Entities.Values, e => e is Ped && e != game.Player);
+            Assert.Equal(new[] { "player_zero", "ch_prop_ch_vault_d_door_01a", "ch_prop_ch_vault_slide_door_lrg", "ch_prop_ch_vault_slide_door_sm" },
+                Sim.Entities.Values.Select(e => e.Model.ToString()).Distinct());
+            Assert.Empty(Sim.Blips);
+            Assert.Empty(Sim.State.LoopedEffects);
             Assert.Empty(Sim.State.Cameras);
             Assert.Empty(Sim.State.Scenes);
             Assert.Empty(Sim.State.PinnedInteriors);
