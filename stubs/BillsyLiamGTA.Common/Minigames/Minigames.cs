@@ -42,11 +42,17 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
         /// <summary>Called once when the player starts the minigame.</summary>
         protected virtual void Begin() { }
 
-        protected virtual void Finish()
+        /// <summary>Ends the player's turn: control back. A minigame left before it is done can be started again.</summary>
+        protected virtual void Stop()
         {
             active = false;
-            IsLooted = true;
             Game.Player.SetControlState(true);
+        }
+
+        protected void Finish()
+        {
+            IsLooted = true;
+            Stop();
         }
 
         public void Update()
@@ -97,11 +103,11 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
             scene.IsLooped = true;
         }
 
-        protected override void Finish()
+        protected override void Stop()
         {
             scene?.Dispose();
             scene = null;
-            base.Finish();
+            base.Stop();
         }
 
         protected override void Play()
@@ -110,10 +116,7 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames
             if (Game.IsControlJustPressed(GTA.Control.FrontendCancel))
             {
                 // Stops with the stacks left on the trolly, to be grabbed later.
-                scene?.Dispose();
-                scene = null;
-                active = false;
-                Game.Player.SetControlState(true);
+                Stop();
                 return;
             }
             if (!Game.IsControlJustPressed(GTA.Control.Attack)) return;
