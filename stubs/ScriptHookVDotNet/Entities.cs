@@ -233,14 +233,9 @@ namespace GTA
         public Vector3 Rotation { get; set; }
         public float FieldOfView { get; set; }
         public bool IsShaking { get; private set; }
-        public Entity AttachedTo { get; private set; }
         public void Shake(CameraShake shakeType, float amplitude) => IsShaking = true;
 
-        public void AttachTo(Entity entity, Vector3 offset)
-        {
-            AttachedTo = entity;
-            Position = entity.Position + offset;
-        }
+        public void AttachTo(Entity entity, Vector3 offset) => Position = entity.Position + offset;
 
         public override bool Exists() => Sim.Cameras.TryGetValue(Handle, out Camera c) && c == this;
         public override void Delete() => Sim.Cameras.Remove(Handle);

@@ -15,9 +15,6 @@ namespace GTA.StandIn
         public static readonly int RappelDownWall = Sim.HashKey("SCRIPT_TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE");
         public static readonly int PlayAnim = Sim.HashKey("SCRIPT_TASK_PLAY_ANIM");
 
-        private static int openSequence;
-        private static int pendingWantedLevel;
-
         private static Sim.GameState S => Sim.State;
 
         private static object A(InputArgument[] a, int i) => i < a.Length ? a[i].Value : null;
@@ -107,8 +104,8 @@ namespace GTA.StandIn
 
                 // Wanted level
                 case Hash.GET_PLAYER_WANTED_LEVEL: return S.Player.Wanted.WantedLevel;
-                case Hash.SET_PLAYER_WANTED_LEVEL: pendingWantedLevel = I(a, 1); return null;
-                case Hash.SET_PLAYER_WANTED_LEVEL_NOW: S.Player.Wanted.WantedLevel = pendingWantedLevel; return null;
+                case Hash.SET_PLAYER_WANTED_LEVEL: S.PendingWantedLevel = I(a, 1); return null;
+                case Hash.SET_PLAYER_WANTED_LEVEL_NOW: S.Player.Wanted.WantedLevel = S.PendingWantedLevel; return null;
                 case Hash.GET_FAKE_WANTED_LEVEL: return S.FakeWantedLevel;
                 case Hash.SET_FAKE_WANTED_LEVEL:
                     if (S.FakeWantedLevel != I(a, 0)) Sim.Print("wanted", $"fake level {I(a, 0)}");
@@ -248,16 +245,16 @@ namespace GTA.StandIn
                     }
                     return null;
                 case Hash.OPEN_SEQUENCE_TASK:
-                    openSequence = Sim.NextHandle();
-                    S.Sequences[openSequence] = new System.Collections.Generic.List<int>();
-                    WritePointer(a, 0, openSequence);
+                    S.OpenSequence = Sim.NextHandle();
+                    S.Sequences.Add(S.OpenSequence);
+                    WritePointer(a, 0, S.OpenSequence);
                     return null;
-                case Hash.CLOSE_SEQUENCE_TASK: openSequence = 0; return null;
+                case Hash.CLOSE_SEQUENCE_TASK: S.OpenSequence = 0; return null;
                 case Hash.CLEAR_SEQUENCE_TASK: S.Sequences.Remove(ReadPointer(a, 0)); WritePointer(a, 0, 0); return null;
                 case Hash.TASK_PERFORM_SEQUENCE: SetTask(P(a, 0), PerformSequence, 0); return null;
                 case Hash.TASK_PLAY_ANIM: case Hash.TASK_PLAY_ANIM_ADVANCED:
-                    if (I(a, 0) == 0 && openSequence != 0) S.Sequences[openSequence].Add(PlayAnim);
-                    else SetTask(P(a, 0), PlayAnim, 2000);
+                    // Ped 0 means a step of the open sequence, which the ped performs as one task.
+                    if (I(a, 0) != 0) SetTask(P(a, 0), PlayAnim, 2000);
                     return null;
 
                 // Cutscenes and SRLs
@@ -326,7 +323,7 @@ namespace GTA.StandIn
                 case Hash.ADD_ROPE:
                     {
                         int rope = Sim.NextHandle();
-                        S.Ropes[rope] = new Sim.Rope { Position = V(a, 0), Length = F(a, 6) };
+                        S.Ropes.Add(rope);
                         return rope;
                     }
                 case Hash.TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE:
@@ -337,7 +334,7 @@ namespace GTA.StandIn
                         rp.task.RopeHandle = I(a, 8);
                     }
                     return null;
-                case Hash.DOES_ROPE_EXIST: return S.Ropes.ContainsKey(ReadPointer(a, 0));
+                case Hash.DOES_ROPE_EXIST: return S.Ropes.Contains(ReadPointer(a, 0));
                 case Hash.DELETE_ROPE: S.Ropes.Remove(ReadPointer(a, 0)); WritePointer(a, 0, 0); return null;
             }
 

@@ -31,12 +31,6 @@ namespace GTA.StandIn
             public readonly List<(Entity entity, string dict, string clip)> Members = new List<(Entity, string, string)>();
         }
 
-        public sealed class Rope
-        {
-            public Vector3 Position;
-            public float Length;
-        }
-
         public sealed class GameState
         {
             public Action<string> Out = Console.WriteLine;
@@ -50,7 +44,7 @@ namespace GTA.StandIn
             public readonly Dictionary<int, Blip> Blips = new Dictionary<int, Blip>();
             public readonly Dictionary<int, Camera> Cameras = new Dictionary<int, Camera>();
             public readonly Dictionary<int, Scene> Scenes = new Dictionary<int, Scene>();
-            public readonly Dictionary<int, Rope> Ropes = new Dictionary<int, Rope>();
+            public readonly HashSet<int> Ropes = new HashSet<int>(), Sequences = new HashSet<int>();
             public readonly Dictionary<int, string> LoopedEffects = new Dictionary<int, string>();
             public HashSet<Control> JustPressed = new HashSet<Control>(), PendingPresses = new HashSet<Control>();
             public readonly HashSet<Control> DisabledControls = new HashSet<Control>();
@@ -63,12 +57,11 @@ namespace GTA.StandIn
             public readonly HashSet<string> InvalidInteriors = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             public readonly HashSet<(int interior, string set)> EntitySets = new HashSet<(int, string)>();
             public readonly Dictionary<int, (int model, Vector3 position, int state)> Doors = new Dictionary<int, (int, Vector3, int)>();
-            public readonly Dictionary<int, List<int>> Sequences = new Dictionary<int, List<int>>();
             public readonly HashSet<string> ModelHides = new HashSet<string>();
             public readonly HashSet<string> AmbientZones = new HashSet<string>();
             public string Srl;
             public bool MinimapAngleLocked;
-            public int MaxWantedLevel = 5;
+            public int MaxWantedLevel = 5, PendingWantedLevel, OpenSequence;
             public string HelpText, SubtitleText, LoadingText, Cutscene, AudioScene, Timecycle, Weather = "EXTRASUNNY";
             public bool HelpThisFrame, HelpRefreshed, FadeOut, ScriptCamsRendering, GameplayCamShaking, HudHidden, RadarHidden;
             public bool MissionFlag, RenderPhasesPaused, EveryoneIgnoresPlayer, Blackout, ClockPaused, OutfitChanged;
@@ -367,7 +360,7 @@ namespace GTA.StandIn
             if (task.Kind == Natives.RappelDownWall)
             {
                 // The ped is lowered down its rope at 2 m/s until it reaches the ground height the task names.
-                bool roped = State.Ropes.ContainsKey(task.RopeHandle);
+                bool roped = State.Ropes.Contains(task.RopeHandle);
                 float step = 2f * FrameMs / 1000f;
                 if (!roped || ped.position.Z - step <= task.Target.Z)
                 {

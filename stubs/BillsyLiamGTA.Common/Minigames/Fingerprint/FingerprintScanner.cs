@@ -15,19 +15,16 @@ namespace BillsyLiamGTA.Common.SHVDN.Minigames.Fingerprint
         private static readonly List<FingerprintScanner> Live = new List<FingerprintScanner>();
 
         private readonly Vector3 position;
-        private bool active;
+        private bool active, disposed;
         private int target, choice, triesLeft;
 
         public FingerprintScanner(Vector3 position, float heading, FingerprintScannerType type)
         {
             this.position = position;
             Type = type;
-            Live.RemoveAll(s => s.disposed);
             Index = Live.Count;
             Live.Add(this);
         }
-
-        private bool disposed;
 
         public bool CanBeUsed { get; private set; } = true;
         public FingerprintScannerType Type { get; set; }
