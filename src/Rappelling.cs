@@ -76,7 +76,7 @@ namespace DorbeRex {
             float endFov = 27.2602f;
 
             if (Cam == null) {
-                if (Function.Call<int>(Hash.GET_PED_EXTRACTED_DISPLACEMENT, ped) != 0) {
+                if (Function.Call<Vector3>(Hash.GET_PED_EXTRACTED_DISPLACEMENT, ped, false).Length() != 0f) {
                     Cam = Camera.Create(ScriptedCameraNameHash.DefaultScriptedCamera, camPosition, startRotation, startFov);
                     ScriptCameraDirector.StartRendering();
                 }
@@ -173,7 +173,7 @@ namespace DorbeRex {
                 Function.Call(Hash.DEACTIVATE_MP_HEIST_CAM);
 
             if (Function.Call<bool>(Hash.IS_MISSION_FLAG, "FMMC", 3))
-                Function.Call(Hash.SET_MISSION_FLAG, 3);
+                Function.Call(Hash.SET_MISSION_FLAG, false);
         }
     }
 }

@@ -222,7 +222,8 @@ namespace GTA.StandIn
                     }
                     return null;
                 case Hash.GET_PED_BONE_COORDS: return P(a, 0) is Ped bp ? Sim.BonePosition(bp, (Bone)I(a, 1), V(a, 2)) : Vector3.Zero;
-                case Hash.GET_PED_EXTRACTED_DISPLACEMENT: return P(a, 0) is Ped xp && xp.Speed != 0f ? 1 : 0;
+                // The movement of the ped's animation this frame: a ped on its rope goes straight down.
+                case Hash.GET_PED_EXTRACTED_DISPLACEMENT: return P(a, 0) is Ped xp && xp.task?.Kind == RappelDownWall ? new Vector3(0f, 0f, -xp.Speed * Sim.FrameMs / 1000f) : Vector3.Zero;
                 case Hash.IS_PED_IN_COVER: return P(a, 0)?.inCover ?? false;
                 case Hash.TASK_PUT_PED_DIRECTLY_INTO_COVER: if (P(a, 0) is Ped cp) cp.inCover = true; return null;
                 case Hash.GET_ANIM_INITIAL_OFFSET_POSITION:
