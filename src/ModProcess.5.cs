@@ -209,8 +209,8 @@ namespace DorbeRex
             if (IsHalloween)
             {
                 var clipsetWalking = "clipset@anim@ingame@move_m@zombie@core";
-                var clipsetStrafe = "clipset@anim@ingame@move_m@zombie@core";
-                var clipsetActionMode = "clipset@anim@ingame@move_m@zombie@strafe";
+                var clipsetStrafe = "clipset@anim@ingame@move_m@zombie@strafe";
+                var clipsetActionMode = "clipset@anim@ingame@move_m@zombie@core";
                 
                 // Make sure the relevant enemy ped animation clipsets are in memory
                 LoadClipSet(clipsetWalking, 2000);
@@ -532,8 +532,8 @@ namespace DorbeRex
                         }
                         else
                         {
-                            // This skips step 5, so the open time from the last outside opening is
-                            // reused, which may close the door at once.
+                            // This skips step 5, so the eight second countdown starts here.
+                            CashRoomVaultDoorOpenedGameTime = Game.GameTime;
                             CashRoomPushButtonIndex = 6;
                         }
                     }

@@ -46,7 +46,11 @@ namespace DorbeRex.Tests
             game.Play("goto 2522.95 -286.38 -58.41");
             game.Expect("help: Press ~INPUT_CONTEXT~ to open the door.");
             game.Play("press Context");
-            game.Expect("sound: cash_room_door_button", "sound: cash_room_door_open", "sound: cash_room_door_close_end");
+            game.Expect("sound: cash_room_door_button", "sound: cash_room_door_open");
+            game.Play("wait 10100");
+            opened = Sim.State.GameTime;
+            game.Expect("sound: cash_room_door_close_end");
+            Assert.InRange(Sim.State.GameTime - opened, 7000, 8500);
             game.Play("wait 10100");
             Assert.Equal(180f, CashRoomDoor.Heading, 1);
         }
