@@ -65,7 +65,7 @@ namespace DorbeRex {
                 // The keycard is created once and reused on later plays; its clip name is the ped
                 // clip plus "_keycard", so both clips must exist in the same dictionary.
                 if (Keycard == null) Keycard = World.CreateProp("ch_prop_vault_key_card_01a", ped.Position, false, false);
-                if (Keycard.Exists()) {
+                if (Keycard != null && Keycard.Exists()) {
                     Keycard.IsVisible = true;
                     Keycard.IsCollisionEnabled = false;
                     Keycard.IsInvincible = true;
@@ -92,8 +92,8 @@ namespace DorbeRex {
                 Scene = null;
                 if (Keycard != null && Keycard.Exists()) {
                     Keycard.Delete();
-                    Keycard = null;
                 }
+                Keycard = null;
                 Position = Vector3.Zero;
                 Rotation = Vector3.Zero;
                 Clips = null;

@@ -38,6 +38,7 @@ namespace DorbeRex
 						new Vector3(0f, 0f, heading),
 						false
 					);
+					if (cabinet == null) continue;
 
 					Cabinets.Add(cabinet);
 
