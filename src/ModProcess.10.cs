@@ -488,14 +488,12 @@ namespace DorbeRex
                 Function.Call(Hash.REMOVE_CUTSCENE);
             }
 
-            // The loop variable is not passed on: the cutscene name comes from
-            // GetIntroCutsceneString with no argument, so every pass checks the same name. The
-            // "INVALID" check skips the native calls when there is no intro cutscene for the
-            // current state.
+            // Approach was reset above, so each approach's name is asked for in turn. The
+            // "INVALID" check skips the native calls for Invalid.
             foreach (object value in Enum.GetValues(typeof(Approaches)))
             {
                 var approach = (Approaches)value;
-                string cutscene = GetIntroCutsceneString();
+                string cutscene = GetIntroCutsceneString(approach);
 
                 if (cutscene != "INVALID")
                 {

@@ -441,10 +441,9 @@ namespace DorbeRex
 
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[4], "player_ig8_vault_explosive_idle", playbackFlags: SynchronizedScene.PlaybackFlags.ExitTaskOnFinish);
                         PlantExplosiveScene.PlayEntity(Bag, AnimDicts[4], "bag_ig8_vault_explosive_idle");
-                        // Only the second charge (Explosives[1]) gets an idle clip, and it plays
-                        // the semtex_a clip. Explosives[0] is not added to this scene, so it holds
-                        // wherever the plant_a clip left it.
-                        PlantExplosiveScene.PlayEntity(Explosives[1], AnimDicts[4], "semtex_a_ig8_vault_explosive_idle");
+                        // Only the second charge (Explosives[1]) gets an idle clip. Explosives[0]
+                        // is not added to this scene, so it holds wherever the plant_a clip left it.
+                        PlantExplosiveScene.PlayEntity(Explosives[1], AnimDicts[4], "semtex_b_ig8_vault_explosive_idle");
 
                         PlantExplosiveScene.IsLooped = true;
 

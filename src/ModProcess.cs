@@ -548,11 +548,11 @@ namespace DorbeRex
             Function.Call(Hash.REQUEST_IPL, "hei_dlc_casino_door");
         }
 
-        public string GetIntroCutsceneString() 
+        public string GetIntroCutsceneString(Approaches? approach = null) 
         {
             // Approaches without a scene, including Invalid, get "INVALID", which is not a
             // cutscene name to load.
-            return this.Approach switch 
+            return (approach ?? this.Approach) switch 
             {
                 Approaches.Rappel => "HS3F_MUL_RP1",
                 Approaches.MainEntrance => "HS3F_DIR_ENT",

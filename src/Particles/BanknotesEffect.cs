@@ -43,8 +43,7 @@ namespace DorbeRex.Particles {
                     } else {
                         offsets[0] = new Vector3(-0.27f, -0.13f, -0.19f);
                         offsets[1] = new Vector3(-0.22f, -0.16f, -0.01f);
-                        // The third bike offset has a positive X, unlike the on-foot values.
-                        offsets[2] = new Vector3(0.19f, -0.16f, 0.11f);
+                        offsets[2] = new Vector3(-0.19f, -0.16f, 0.11f);
                     }
 
                     Vector3[] boneCoords = new Vector3[3];
