@@ -436,7 +436,7 @@ namespace DorbeRex
 
             Game.Player.CanSwitchWeapons = true;
             // The fake wanted level is reset only when the native reports a non-zero value.
-            if (Function.Call<int>((Hash)0x4C9296CBCD1B971E) != 0)
+            if (Function.Call<int>(Hash.GET_FAKE_WANTED_LEVEL) != 0)
             {
                 Function.Call(Hash.SET_FAKE_WANTED_LEVEL, 0);
             }
@@ -576,7 +576,7 @@ namespace DorbeRex
             Function.Call(Hash.ANIMPOSTFX_STOP_ALL);
             if (!Function.Call<bool>((Hash)0xEB3DAC2C86001E5E))
             {
-                Function.Call((Hash)0xDFC252D8A3E15AB7, true);
+                Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
             }
 
             // Casino alarms are switched off before the audio banks they may use are released.
@@ -594,7 +594,7 @@ namespace DorbeRex
             Function.Call((Hash)0x4055E40BD2DBEC1D, false);
             // The weather is forced to extra sunny rather than restored to what it was before the
             // mission.
-            Function.Call((Hash)0xFB5045B7C42B75BF, "EXTRASUNNY");
+            Function.Call(Hash.SET_WEATHER_TYPE_OVERTIME_PERSIST, "EXTRASUNNY");
         }
 
         #endregion

@@ -49,8 +49,8 @@ namespace DorbeRex
                                 // Player input is locked here and is only given back in case 8.
                                 // Camera control is left on so the player can still look around
                                 // during the sequence.
-                                Game.Player.SetControlState(state: false, SetPlayerControlFlags.LeaveCameraControlOn);
-                                Function.Call((Hash)0x781DE8FA214E87D2, Function.Call<int>(Hash.PLAYER_ID), "DEFAULT_ACTION");
+                                Game.Player.SetControlState(setControlOn: false, SetPlayerControlFlags.LeaveCameraControlOn);
+                                Function.Call(Hash.SET_MOVEMENT_MODE_OVERRIDE, Function.Call<int>(Hash.PLAYER_ID), "DEFAULT_ACTION");
                                 // Walks the player to the animation start and faces them along the
                                 // animation's Z rotation. The 20000 is the task timeout, and case
                                 // 1 waits for this task to end.
@@ -61,10 +61,10 @@ namespace DorbeRex
                         break;
                     }
                 case 1:
-                    // Waits until the go-straight task reports status 7, which the code treats as
+                    // Waits until the go-straight task reports Finished, which the code treats as
                     // the walk having ended. Only then are props spawned and the scene started, so
                     // the animation does not begin mid-walk.
-                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == 7)
+                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == (int)ScriptTaskStatus.Finished)
                     {
                         // The current bag variant is saved before the bag prop is made. Case 8
                         // uses it to put the same bag back on the player.
@@ -239,7 +239,7 @@ namespace DorbeRex
                             Bag = null;
                         }
                         BagManager.SetBagFromVariantType(Game.Player.Character, PreviousBagType);
-                        Game.Player.SetControlState(state: true);
+                        Game.Player.SetControlState(setControlOn: true);
                         Game.Player.Character.Task.ClearAll();
                         // -1 matches no case, so the sequence stops running. Changing this value
                         // would restart or corrupt the sequence.
@@ -262,7 +262,7 @@ namespace DorbeRex
                 // when restoring it.
                 Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, toggle ? "emp_activate" : "power_on", "dlc_ch_heist_finale_sounds", true);
             }
-            Function.Call(Hash.SET_BLACKOUT, toggle);
+            Function.Call(Hash.SET_ARTIFICIAL_LIGHTS_STATE, toggle);
             string text = "dlc_ch_heist_finale_emp_scene";
             if (toggle)
             {

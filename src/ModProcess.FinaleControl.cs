@@ -844,7 +844,7 @@ namespace DorbeRex
 
                                                 Function.Call(Hash.REMOVE_DECALS_IN_RANGE, 2505f, -238.5f, -70.5f, 8f);
 
-                                                Function.Call(Hash.SET_PAD_SHAKE, 0, 130, 256);
+                                                Function.Call(Hash.SET_CONTROL_SHAKE, 0, 130, 256);
                                                 Function.Call(Hash.SHAKE_GAMEPLAY_CAM, "LARGE_EXPLOSION_SHAKE", 0.5f);
 
                                                 // One random pick decides both animations. The

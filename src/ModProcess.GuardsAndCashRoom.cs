@@ -426,12 +426,12 @@ namespace DorbeRex
                 }
                 case 2: // Play the synchronized scene animation between the player and the Open button
                 {
-                    // Status 7 is taken as the walk task having ended; only then is the scene
+                    // Finished is taken as the walk task having ended; only then is the scene
                     // started, so the player is in position before the animation.
                     if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS,
                             Game.Player.Character,
                             Function.Call<int>(Hash.GET_HASH_KEY,
-                                "SCRIPT_TASK_GO_STRAIGHT_TO_COORD")) == 7)
+                                "SCRIPT_TASK_GO_STRAIGHT_TO_COORD")) == (int)ScriptTaskStatus.Finished)
                     {
                         CashRoomPushButtonScene = new SynchronizedScene(OpenDailyStorageButton.Position, OpenDailyStorageButton.Rotation);
                         CashRoomPushButtonScene.Generate(2000);
@@ -627,7 +627,7 @@ namespace DorbeRex
                     if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS,
                             Game.Player.Character,
                             Function.Call<int>(Hash.GET_HASH_KEY,
-                                "SCRIPT_TASK_GO_STRAIGHT_TO_COORD")) == 7)
+                                "SCRIPT_TASK_GO_STRAIGHT_TO_COORD")) == (int)ScriptTaskStatus.Finished)
                     {
                         CashRoomPushButtonScene = new SynchronizedScene(ExitDailyStorageButton.Position, ExitDailyStorageButton.Rotation);
                         CashRoomPushButtonScene.Generate(2000);

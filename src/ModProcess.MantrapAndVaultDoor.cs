@@ -146,7 +146,7 @@ namespace DorbeRex
                     {
                         Respawn.SetCustomRespawnPoint(Game.Player.Character.Position, true);
 
-                        Function.Call((Hash)0x67C540AA08E4A6F5, -1, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET", false);
+                        Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET", false);
 
                         GoToVaultBlip?.Delete();
                         GoToVaultBlip = null;
@@ -274,7 +274,7 @@ namespace DorbeRex
                 // The flag is cleared so this does not run again.
                 if (GasEffectsTriggered)
                 {
-                    Function.Call((Hash)0x1CBA05AE7BD7EE05, 10.0f);
+                    Function.Call(Hash.SET_TRANSITION_OUT_OF_TIMECYCLE_MODIFIER, 10.0f);
                     if (GameplayCamera.IsShaking) { GameplayCamera.StopShaking(false); }
 
                     GasEffectsTriggered = false;
@@ -331,7 +331,7 @@ namespace DorbeRex
                                 // It stays off through every scene and is only given back in step
                                 // 6.
                                 Game.Player.SetControlState(false, SetPlayerControlFlags.LeaveCameraControlOn);
-                                Function.Call((Hash)0x781DE8FA214E87D2, Function.Call<int>(Hash.PLAYER_ID), "DEFAULT_ACTION");
+                                Function.Call(Hash.SET_MOVEMENT_MODE_OVERRIDE, Function.Call<int>(Hash.PLAYER_ID), "DEFAULT_ACTION");
 
                                 // The player walks at speed 1.0 and arrives facing the animation's
                                 // start heading (thisRot.Z). The task has a 20000 ms timeout.
@@ -347,9 +347,9 @@ namespace DorbeRex
                 // Wait for player to reach leftmost location
                 case 1:
 
-                    // Status 7 means the go-to task is no longer running, so the player has either
+                    // Finished means the go-to task is no longer running, so the player has either
                     // arrived or the 20000 ms timeout has run out. The scene starts either way.
-                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == 7)
+                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == (int)ScriptTaskStatus.Finished)
                     {
                         // Create bag, plant and semtex objects
                         PreviousBagType = BagManager.GetBagVariantTypeFromPed(Game.Player.Character);
@@ -389,7 +389,7 @@ namespace DorbeRex
                     {
                         BagManager.RemoveBag(Game.Player.Character);
 
-                        if (Bag != null && Bag.Exists()) { Bag.IsVisible = true; Function.Call((Hash)0x40FDEDB72F8293B2, Bag); }
+                        if (Bag != null && Bag.Exists()) { Bag.IsVisible = true; Function.Call(Hash.FORCE_ENTITY_AI_AND_ANIMATION_UPDATE, Bag); }
                     }
 
                     if (PlantExplosiveScene != null && PlantExplosiveScene.IsFinished)

@@ -126,7 +126,7 @@ namespace DorbeRex
                                     Game.Player.SetControlState(false, SetPlayerControlFlags.LeaveCameraControlOn);
 
                                     // Override the movement mode
-                                    Function.Call((Hash)0x781DE8FA214E87D2, Function.Call<int>(Hash.PLAYER_ID),
+                                    Function.Call(Hash.SET_MOVEMENT_MODE_OVERRIDE, Function.Call<int>(Hash.PLAYER_ID),
                                         "DEFAULT_ACTION");
 
                                     // Walk the player to the start of the animation
@@ -143,13 +143,13 @@ namespace DorbeRex
                     }
                     break;
 
-                // If the walk never reaches FINISHED_TASK the sequence stays here with player
+                // If the walk never reaches Finished the sequence stays here with player
                 // controls still locked.
                 case 1:
                     // Check if the first part of our main task is complete
                     if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, 
                         Extensions.GetHashKey("SCRIPT_TASK_GO_STRAIGHT_TO_COORD")) ==
-                        (int)ScriptTaskStatus.FINISHED_TASK)
+                        (int)ScriptTaskStatus.Finished)
                     {
                         // Play 'Switch On' animation
                         UsePowerBoxScene = new SynchronizedScene(PowerBox);

@@ -106,7 +106,7 @@ namespace DorbeRex
 		private void SpawnBelle()
 		{
 			Ped player = Game.Player.Character;
-			Belle = World.CreatePed(new Model(-1667301416), player.Position);
+			Belle = World.CreatePed(new Model(PedHash.FreemodeFemale01), player.Position);
 			if (Belle != null && Belle.Exists())
 			{
 				// Configures her components to her usual outfit.
@@ -309,7 +309,7 @@ namespace DorbeRex
 					(Hash)0x82EBB79E258FA2B7,
 					PodiumVehicle,
 					Function.Call<int>(
-						(Hash)0x2107BA504071A6BB,
+						Hash.GET_INTERIOR_FROM_ENTITY,
 						PodiumVehicle
 					)
 				);

@@ -72,7 +72,7 @@ namespace DorbeRex
                                 );
                                 ShownNearbyHelpText = true;
                             }
-                            World.DrawMarker((MarkerType)1, EntryMarkerPosition, Vector3.Zero, Vector3.Zero, new Vector3(1f, 1f, 0.8f), Color.FromArgb(255, 114, 204, 114));
+                            World.DrawMarker(MarkerType.VerticalCylinder, EntryMarkerPosition, Vector3.Zero, Vector3.Zero, new Vector3(1f, 1f, 0.8f), Color.FromArgb(255, 114, 204, 114));
                         }
                         // The start prompt is refused while sprinting, jumping or during a screen
                         // fade, so a fade or movement cannot start the heist by accident.
@@ -85,7 +85,7 @@ namespace DorbeRex
                                 // This native is called with false whenever control passes to
                                 // scripted flow and with true once the next visible stage is
                                 // ready; the calls are kept in pairs across the stages.
-                                Function.Call((Hash)0xDFC252D8A3E15AB7, false);
+                                Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, false);
 
                                 EntryBlip.Delete();
                                 EntryBlip = null;
@@ -189,7 +189,7 @@ namespace DorbeRex
                         // ped keeps the task it was already given.
                         Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&sequence);
 
-                        Function.Call((Hash)0xDFC252D8A3E15AB7, true);
+                        Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
 
                         {
                             string frontendTitle = "Belle's Diamond Casino Heist (Legacy)";
@@ -275,7 +275,7 @@ namespace DorbeRex
                                     Hash.PLAY_SOUND_FRONTEND, -1, "SCREEN_FLASH", "CELEBRATION_SOUNDSET", false
                                 );
 
-                                Function.Call((Hash)0xDFC252D8A3E15AB7, false);
+                                Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, false);
                                 
                                 // A random approach is drawn from 0 to 5 exclusive, so the result
                                 // is one of the first five Approaches values and never the
@@ -727,8 +727,8 @@ namespace DorbeRex
 
                                     // Each ped's own value from the inner native is passed back to
                                     // the outer one, for the player and for Belle.
-                                    Function.Call((Hash)0x82EBB79E258FA2B7, Game.Player.Character, Function.Call<int>((Hash)0x2107BA504071A6BB, Game.Player.Character));
-                                    Function.Call((Hash)0x82EBB79E258FA2B7, Belle, Function.Call<int>((Hash)0x2107BA504071A6BB, Belle));
+                                    Function.Call((Hash)0x82EBB79E258FA2B7, Game.Player.Character, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Game.Player.Character));
+                                    Function.Call((Hash)0x82EBB79E258FA2B7, Belle, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Belle));
                                 }
 
                                 CutsceneShouldSetModelBack = false;
@@ -741,7 +741,7 @@ namespace DorbeRex
                                 Function.Call(Hash.SET_WEATHER_TYPE_OVERTIME_PERSIST, "HALLOWEEN");
                             }
 
-                            Function.Call((Hash)0xDFC252D8A3E15AB7, true);
+                            Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
 
                             Function.Call(Hash.ANIMPOSTFX_STOP_ALL);
 
@@ -778,7 +778,7 @@ namespace DorbeRex
                             }
                         }
 
-                        Function.Call((Hash)0xDFC252D8A3E15AB7, false);
+                        Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, false);
 
                         Function.Call(Hash.STOP_CUTSCENE_IMMEDIATELY);
 
@@ -885,7 +885,7 @@ namespace DorbeRex
                         }
 
                         // The player's current weapon state is reapplied after the teleports.
-                        Function.Call((Hash)0x52923C4710DD9907, Game.Player.Character, Function.Call<int>((Hash)0x2107BA504071A6BB, Game.Player.Character), Function.Call<int>((Hash)0x47C2A06D4F5F424B, Game.Player.Character));
+                        Function.Call(Hash.FORCE_ROOM_FOR_ENTITY, Game.Player.Character, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Game.Player.Character), Function.Call<int>(Hash.GET_ROOM_KEY_FROM_ENTITY, Game.Player.Character));
                         Function.Call(Hash.TRIGGER_MUSIC_EVENT, sound);
 
 
@@ -902,7 +902,7 @@ namespace DorbeRex
 
                         TimerBarPool.Add(TakeTimerBar);
 
-                        Function.Call((Hash)0xDFC252D8A3E15AB7, true);
+                        Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
 
                         // The fade-in is skipped if a fade is already under way or finished.
                         if (cutsceneString != "HS3F_MUL_RP1" && !Screen.IsFadingIn && !Screen.IsFadedIn)

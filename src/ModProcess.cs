@@ -815,11 +815,11 @@ namespace DorbeRex
                     break;
               
                 case 2:
-                    // Status 7 means neither ped has an active go-to task any more, so both have
+                    // Finished means neither ped has an active go-to task any more, so both have
                     // reached their start marks (or given up after the 20000 ms timeout) before
                     // the clips begin.
-                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == 7
-                        && Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Belle, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == 7)
+                    if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Game.Player.Character, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == (int)ScriptTaskStatus.Finished
+                        && Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Belle, "SCRIPT_TASK_GO_STRAIGHT_TO_COORD".GetHashKey()) == (int)ScriptTaskStatus.Finished)
                     {
                         PlayerMantrapCardSwipeData.Play(Game.Player.Character, 0, false);
                         BelleMantrapCardSwipeData.Play(Belle, 0, false);

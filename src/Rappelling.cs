@@ -95,7 +95,7 @@ namespace DorbeRex {
                 Cam.Rotation = rotation;
 
                 Vector3 attachPosition;
-                var bonePosition = ped.Bones[Bone.SKEL_Spine0].Position;
+                var bonePosition = ped.Bones[Bone.SkelSpine0].Position;
                 // The spine offset is subtracted from the end offset in X and Y only, so that at
                 // the bottom the camera follows the ped's body sway and not its root position.
                 Vector3 pedCoords = pedpos - bonePosition;
@@ -135,7 +135,7 @@ namespace DorbeRex {
                 CamControl(ped, index);
             }
 
-            if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, ped, Function.Call<int>(Hash.GET_HASH_KEY, "SCRIPT_TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE")) == 7) {
+            if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, ped, Function.Call<int>(Hash.GET_HASH_KEY, "SCRIPT_TASK_RAPPEL_DOWN_WALL_USING_CLIPSET_OVERRIDE")) == (int)ScriptTaskStatus.Finished) {
                 done = true;
             }
         }

@@ -51,7 +51,7 @@ namespace DorbeRex.Particles {
 
                     if (boneCoords.Length == bulletHits.Length) {
                         for (int i = 0; i < boneCoords.Length; i++) {
-                            boneCoords[i] = Function.Call<Vector3>(Hash.GET_PED_BONE_COORDS, ped, Bone.SKEL_Pelvis, offsets[i].X, offsets[i].Y, offsets[i].Z);
+                            boneCoords[i] = Function.Call<Vector3>(Hash.GET_PED_BONE_COORDS, ped, Bone.SkelPelvis, offsets[i].X, offsets[i].Y, offsets[i].Z);
                             // Each probe is a sphere of radius 0.175 around an offset from the
                             // pelvis; one bullet anywhere near any of the three probes triggers
                             // the effect.

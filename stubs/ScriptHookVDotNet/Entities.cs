@@ -18,6 +18,7 @@ namespace GTA
     {
         public Model(int hash) { Hash = hash; }
         public Model(string name) { Hash = name == null ? 0 : Sim.HashKey(name); }
+        public Model(PedHash hash) : this((int)hash) { }
 
         public int Hash { get; }
 

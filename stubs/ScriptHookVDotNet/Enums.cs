@@ -16,7 +16,7 @@ namespace GTA
 
     public enum BlipColor { Red = 1, Green = 2, Blue = 3, Yellow = 5 }
 
-    public enum Bone { SKEL_Pelvis = 11816, SKEL_Spine0 = 23553 }
+    public enum Bone { SkelPelvis = 11816, SkelSpine0 = 23553 }
 
     public enum CameraShake { Hand }
 
@@ -24,7 +24,7 @@ namespace GTA
 
     public enum ScriptedCameraNameHash { DefaultScriptedCamera = 1975309891 }
 
-    public enum ScriptTaskStatus { FINISHED_TASK = 7 }
+    public enum ScriptTaskStatus { Finished = 7 }
 
     public enum VehicleColor { MetallicLavaRed = 150 }
 

@@ -91,7 +91,7 @@ namespace GTA.StandIn
                 case Hash.SET_CLOCK_TIME: S.ClockHour = I(a, 0); return null;
                 case Hash.PAUSE_CLOCK: S.ClockPaused = B(a, 0); return null;
                 case Hash.SET_WEATHER_TYPE_OVERTIME_PERSIST: S.Weather = Str(a, 0); return null;
-                case Hash.SET_BLACKOUT: S.Blackout = B(a, 0); return null;
+                case Hash.SET_ARTIFICIAL_LIGHTS_STATE: S.Blackout = B(a, 0); return null;
                 case Hash.SET_TIMECYCLE_MODIFIER: case Hash.SET_TRANSITION_TIMECYCLE_MODIFIER: S.Timecycle = Str(a, 0); return null;
                 case Hash.CLEAR_TIMECYCLE_MODIFIER: case Hash.SET_TRANSITION_OUT_OF_TIMECYCLE_MODIFIER: S.Timecycle = null; return null;
                 case Hash.SHAKE_GAMEPLAY_CAM: S.GameplayCamShaking = true; return null;
@@ -299,7 +299,7 @@ namespace GTA.StandIn
                     if (B(a, 1) ? S.AmbientZones.Add(Str(a, 0)) : S.AmbientZones.Remove(Str(a, 0)))
                         Sim.Print("sound", $"{Str(a, 0)} {(B(a, 1) ? "on" : "off")}");
                     return null;
-                case Hash.SET_PAD_SHAKE: return null;
+                case Hash.SET_CONTROL_SHAKE: return null;
 
                 // Particle effects
                 case Hash.USE_PARTICLE_FX_ASSET: return null;

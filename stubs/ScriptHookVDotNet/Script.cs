@@ -50,7 +50,7 @@ namespace GTA
 
         public bool CanSwitchWeapons { set => Character.CanSwitchWeapons = value; }
 
-        public void SetControlState(bool state, SetPlayerControlFlags flags = SetPlayerControlFlags.None) => controlOn = state;
+        public void SetControlState(bool setControlOn, SetPlayerControlFlags flags = SetPlayerControlFlags.None) => controlOn = setControlOn;
     }
 
     public sealed class Wanted

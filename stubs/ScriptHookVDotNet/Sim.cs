@@ -167,7 +167,7 @@ namespace GTA.StandIn
         }
 
         public static Vector3 BonePosition(Ped ped, Bone bone, Vector3 offset) =>
-            ped.GetOffsetPosition(offset) + new Vector3(0f, 0f, bone == Bone.SKEL_Spine0 ? 0.2f : 0f);
+            ped.GetOffsetPosition(offset) + new Vector3(0f, 0f, bone == Bone.SkelSpine0 ? 0.2f : 0f);
 
         public static void ClearTasks(Ped ped)
         {
