@@ -40,7 +40,7 @@ namespace DorbeRex
                             PlantRightVaultExplosiveBlip.Sprite = BlipSprite.Standard;
                             PlantRightVaultExplosiveBlip.Color = BlipColor.Green;
                         }
-                        else if (((PoolObject)PlantRightVaultExplosiveBlip).Exists() && ((Entity)Game.Player.Character).Position.DistanceTo(animInitialOffsetPosition2) < 1f)
+                        else if (PlantRightVaultExplosiveBlip.Exists() && Game.Player.Character.Position.DistanceTo(animInitialOffsetPosition2) < 1f)
                         {
                             Screen.ShowHelpTextThisFrame("Press ~INPUT_CONTEXT~ to plant explosives on the right side.");
                             if (Game.IsControlJustPressed(GTA.Control.Context))
@@ -73,45 +73,45 @@ namespace DorbeRex
                         // The bag prop starts hidden, with no collision and invincible. Case 2
                         // makes it visible once the scene is running, so it never appears before
                         // the animation places it.
-                        if ((Entity)(object)Bag != (Entity)null && Bag.Exists())
+                        if (Bag != null && Bag.Exists())
                         {
-                            ((Entity)Bag).IsVisible = false;
-                            ((Entity)Bag).IsCollisionEnabled = false;
-                            ((Entity)Bag).IsInvincible = true;
+                            Bag.IsVisible = false;
+                            Bag.IsCollisionEnabled = false;
+                            Bag.IsInvincible = true;
                         }
                         // Explosives slots 2, 3 and 4 hold the right-side charges a, b and c. They
                         // spawn at the player's position with no collision and are then driven
                         // entirely by the scene.
-                        Explosives[2] = World.CreateProp("ch_prop_ch_explosive_01a", ((Entity)Game.Player.Character).Position, dynamic: false, placeOnGround: false);
-                        if ((Entity)(object)Explosives[2] != (Entity)null && Explosives[2].Exists())
+                        Explosives[2] = World.CreateProp("ch_prop_ch_explosive_01a", Game.Player.Character.Position, dynamic: false, placeOnGround: false);
+                        if (Explosives[2] != null && Explosives[2].Exists())
                         {
-                            ((Entity)Explosives[2]).IsCollisionEnabled = false;
-                            ((Entity)Explosives[2]).IsInvincible = true;
+                            Explosives[2].IsCollisionEnabled = false;
+                            Explosives[2].IsInvincible = true;
                         }
-                        Explosives[3] = World.CreateProp("ch_prop_ch_explosive_01a", ((Entity)Game.Player.Character).Position, dynamic: false, placeOnGround: false);
-                        if ((Entity)(object)Explosives[3] != (Entity)null && Explosives[3].Exists())
+                        Explosives[3] = World.CreateProp("ch_prop_ch_explosive_01a", Game.Player.Character.Position, dynamic: false, placeOnGround: false);
+                        if (Explosives[3] != null && Explosives[3].Exists())
                         {
-                            ((Entity)Explosives[3]).IsCollisionEnabled = false;
-                            ((Entity)Explosives[3]).IsInvincible = true;
+                            Explosives[3].IsCollisionEnabled = false;
+                            Explosives[3].IsInvincible = true;
                         }
-                        Explosives[4] = World.CreateProp("ch_prop_ch_explosive_01a", ((Entity)Game.Player.Character).Position, dynamic: false, placeOnGround: false);
-                        if ((Entity)(object)Explosives[4] != (Entity)null && Explosives[4].Exists())
+                        Explosives[4] = World.CreateProp("ch_prop_ch_explosive_01a", Game.Player.Character.Position, dynamic: false, placeOnGround: false);
+                        if (Explosives[4] != null && Explosives[4].Exists())
                         {
-                            ((Entity)Explosives[4]).IsCollisionEnabled = false;
-                            ((Entity)Explosives[4]).IsInvincible = true;
+                            Explosives[4].IsCollisionEnabled = false;
+                            Explosives[4].IsInvincible = true;
                         }
                         // Uses the same door position plus Y offset as the walk target, so the
                         // scene lines up with where the player stopped.
-                        PlantExplosiveScene = new SynchronizedScene(((Entity)VaultDoor).Position + new Vector3(0f, num, 0f), Vector3.Zero);
+                        PlantExplosiveScene = new SynchronizedScene(VaultDoor.Position + new Vector3(0f, num, 0f), Vector3.Zero);
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_enter");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_enter");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_enter");
                         // The charges in the enter clip use the same -1000/1000 blend values and a
                         // wider flag set than the later plant clips. Those later clips use only
                         // UsePhysics.
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
+                        PlantExplosiveScene.PlayEntity(Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_enter", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics | SynchronizedScene.PlaybackFlags.DontInterrupt | SynchronizedScene.PlaybackFlags.HideWeapon | SynchronizedScene.PlaybackFlags.AbortOnDeath | SynchronizedScene.PlaybackFlags.NetDisregardAttachmentChecks);
                         PlantRightVaultExplosiveIndex++;
                     }
                     break;
@@ -120,15 +120,15 @@ namespace DorbeRex
                     // prop is still hidden. The bag on the ped is removed and the prop is shown in
                     // its place, so only one bag is visible at a time. The IsVisible check makes
                     // this happen once.
-                    if (PlantExplosiveScene != null && PlantExplosiveScene.Phase > 0f && (Entity)(object)Bag != (Entity)null && Bag.Exists() && !((Entity)Bag).IsVisible)
+                    if (PlantExplosiveScene != null && PlantExplosiveScene.Phase > 0f && Bag != null && Bag.Exists() && !Bag.IsVisible)
                     {
                         BagManager.RemoveBag(Game.Player.Character);
-                        if ((Entity)(object)Bag != (Entity)null && Bag.Exists())
+                        if (Bag != null && Bag.Exists())
                         {
-                            ((Entity)Bag).IsVisible = true;
+                            Bag.IsVisible = true;
                             // Forces an update so the now-visible prop is posed by the animation
                             // this frame, instead of showing for a frame at its spawn pose.
-                            Function.Call(Hash.FORCE_ENTITY_AI_AND_ANIMATION_UPDATE, (Entity)(object)Bag);
+                            Function.Call(Hash.FORCE_ENTITY_AI_AND_ANIMATION_UPDATE, Bag);
                         }
                     }
                     // Each finished one-shot clip is followed by a looping idle. The player holds
@@ -139,10 +139,10 @@ namespace DorbeRex
                         // plays on a fresh scene at the same origin.
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
                         PlantExplosiveScene.IsLooped = true;
                         PlantRightVaultExplosiveIndex++;
                     }
@@ -156,10 +156,10 @@ namespace DorbeRex
                         Screen.ClearHelpText();
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_plant_a");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_a");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_a");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_a");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_a");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_a");
+                        PlantExplosiveScene.PlayEntity(Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_a");
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_a");
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_a");
                         PlantRightVaultExplosiveIndex++;
                     }
                     break;
@@ -170,9 +170,9 @@ namespace DorbeRex
                         // Charge a is left out of this idle because it was placed by plant_a. Only
                         // the charges still in hand or bag keep animating.
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
                         PlantExplosiveScene.IsLooped = true;
                         PlantRightVaultExplosiveIndex++;
                     }
@@ -184,12 +184,12 @@ namespace DorbeRex
                         Screen.ClearHelpText();
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_plant_b");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_b");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_b");
                         // All three charges are still passed to the plant clips, including ones
                         // already placed. The clip set positions every charge for that step.
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_b", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
                         PlantRightVaultExplosiveIndex++;
                     }
                     break;
@@ -198,10 +198,10 @@ namespace DorbeRex
                     {
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_idle");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_idle");
                         // After plant_b only charge c remains unplaced, so it is the only charge
                         // given an idle clip.
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_idle");
                         PlantExplosiveScene.IsLooped = true;
                         PlantRightVaultExplosiveIndex++;
                     }
@@ -213,10 +213,10 @@ namespace DorbeRex
                         Screen.ClearHelpText();
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_plant_c");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_c");
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
-                        PlantExplosiveScene.PlayEntity((Entity)(object)Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_plant_c");
+                        PlantExplosiveScene.PlayEntity(Explosives[2], AnimDicts[5], "semtex_a_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Explosives[3], AnimDicts[5], "semtex_b_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
+                        PlantExplosiveScene.PlayEntity(Explosives[4], AnimDicts[5], "semtex_c_ig8_vault_explosive_plant_c", -1000f, 1000f, SynchronizedScene.PlaybackFlags.UsePhysics);
                         PlantRightVaultExplosiveIndex++;
                     }
                     break;
@@ -226,16 +226,16 @@ namespace DorbeRex
                         // Teardown order matters. The blip and scene go first, then the bag prop
                         // is deleted before the saved bag variant is restored on the ped, so two
                         // bags never show at once. Player control is returned last.
-                        if (PlantRightVaultExplosiveBlip != null && ((PoolObject)PlantRightVaultExplosiveBlip).Exists())
+                        if (PlantRightVaultExplosiveBlip != null && PlantRightVaultExplosiveBlip.Exists())
                         {
-                            ((PoolObject)PlantRightVaultExplosiveBlip).Delete();
+                            PlantRightVaultExplosiveBlip.Delete();
                             PlantRightVaultExplosiveBlip = null;
                         }
                         PlantExplosiveScene.Dispose();
                         PlantExplosiveScene = null;
-                        if ((Entity)(object)Bag != (Entity)null && Bag.Exists())
+                        if (Bag != null && Bag.Exists())
                         {
-                            ((PoolObject)Bag).Delete();
+                            Bag.Delete();
                             Bag = null;
                         }
                         BagManager.SetBagFromVariantType(Game.Player.Character, PreviousBagType);
