@@ -80,7 +80,7 @@ namespace DorbeRex
 
             AlreadyLeftVaultOnce = false;
             SetOffPoisonGas = false;
-            fLocal_59700 = 0;
+            HazeEvolution = 0;
             GasEffectsTriggered = false;
 
             ShownNearbyHelpText = false;

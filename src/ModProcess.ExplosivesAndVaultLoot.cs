@@ -22,7 +22,7 @@ namespace DorbeRex
             // Offset of the scene origin along Y from the vault door. The same value feeds the
             // walk-to target in case 0 and the scene origin in case 1, so the player arrives where
             // the enter animation starts.
-            float num = 0.2f;
+            float sceneOffsetY = 0.2f;
             switch (PlantRightVaultExplosiveIndex)
             {
                 case 0:
@@ -30,17 +30,17 @@ namespace DorbeRex
                         // Position and rotation are taken from the start of the enter animation,
                         // not from the door itself. The blip, the 1 m prompt range and the walk
                         // target therefore all point where the animation begins.
-                        Vector3 animInitialOffsetPosition2 = Extensions.GetAnimInitialOffsetPosition(AnimDicts[5], "player_ig8_vault_explosive_enter", VaultDoor.Position + new Vector3(0f, num, 0f), Vector3.Zero);
-                        Vector3 animInitialOffsetRotation2 = Extensions.GetAnimInitialOffsetRotation(AnimDicts[5], "player_ig8_vault_explosive_enter", VaultDoor.Position + new Vector3(0f, num, 0f), Vector3.Zero);
+                        Vector3 enterPosition = Extensions.GetAnimInitialOffsetPosition(AnimDicts[5], "player_ig8_vault_explosive_enter", VaultDoor.Position + new Vector3(0f, sceneOffsetY, 0f), Vector3.Zero);
+                        Vector3 enterRotation = Extensions.GetAnimInitialOffsetRotation(AnimDicts[5], "player_ig8_vault_explosive_enter", VaultDoor.Position + new Vector3(0f, sceneOffsetY, 0f), Vector3.Zero);
                         // The first call only creates the blip. The prompt can show from the next
                         // frame onward.
                         if (PlantRightVaultExplosiveBlip == null)
                         {
-                            PlantRightVaultExplosiveBlip = World.CreateBlip(animInitialOffsetPosition2);
+                            PlantRightVaultExplosiveBlip = World.CreateBlip(enterPosition);
                             PlantRightVaultExplosiveBlip.Sprite = BlipSprite.Standard;
                             PlantRightVaultExplosiveBlip.Color = BlipColor.Green;
                         }
-                        else if (PlantRightVaultExplosiveBlip.Exists() && Game.Player.Character.Position.DistanceTo(animInitialOffsetPosition2) < 1f)
+                        else if (PlantRightVaultExplosiveBlip.Exists() && Game.Player.Character.Position.DistanceTo(enterPosition) < 1f)
                         {
                             Screen.ShowHelpTextThisFrame("Press ~INPUT_CONTEXT~ to plant explosives on the right side.");
                             if (Game.IsControlJustPressed(GTA.Control.Context))
@@ -54,7 +54,7 @@ namespace DorbeRex
                                 // Walks the player to the animation start and faces them along the
                                 // animation's Z rotation. The 20000 is the task timeout, and case
                                 // 1 waits for this task to end.
-                                Function.Call(Hash.TASK_GO_STRAIGHT_TO_COORD, Game.Player.Character, animInitialOffsetPosition2.X, animInitialOffsetPosition2.Y, animInitialOffsetPosition2.Z, 1f, 20000, animInitialOffsetRotation2.Z, 0.75f);
+                                Function.Call(Hash.TASK_GO_STRAIGHT_TO_COORD, Game.Player.Character, enterPosition.X, enterPosition.Y, enterPosition.Z, 1f, 20000, enterRotation.Z, 0.75f);
                                 PlantRightVaultExplosiveIndex++;
                             }
                         }
@@ -102,7 +102,7 @@ namespace DorbeRex
                         }
                         // Uses the same door position plus Y offset as the walk target, so the
                         // scene lines up with where the player stopped.
-                        PlantExplosiveScene = new SynchronizedScene(VaultDoor.Position + new Vector3(0f, num, 0f), Vector3.Zero);
+                        PlantExplosiveScene = new SynchronizedScene(VaultDoor.Position + new Vector3(0f, sceneOffsetY, 0f), Vector3.Zero);
                         PlantExplosiveScene.Generate();
                         PlantExplosiveScene.PlayPed(Game.Player.Character, AnimDicts[5], "player_ig8_vault_explosive_enter");
                         PlantExplosiveScene.PlayEntity(Bag, AnimDicts[5], "bag_ig8_vault_explosive_enter");
@@ -263,12 +263,12 @@ namespace DorbeRex
                 Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, toggle ? "emp_activate" : "power_on", "dlc_ch_heist_finale_sounds", true);
             }
             Function.Call(Hash.SET_ARTIFICIAL_LIGHTS_STATE, toggle);
-            string text = "dlc_ch_heist_finale_emp_scene";
+            string audioScene = "dlc_ch_heist_finale_emp_scene";
             if (toggle)
             {
                 // The audio scene started here is stopped by name in the off branch, so both
                 // branches must use the same string.
-                Function.Call(Hash.START_AUDIO_SCENE, text);
+                Function.Call(Hash.START_AUDIO_SCENE, audioScene);
                 Function.Call(Hash.SET_TIMECYCLE_MODIFIER, "Casino_Lightsoff");
                 // Strength 1 applies the lights-off look in full. Clearing it in the off branch
                 // removes any timecycle modifier, not only this one.
@@ -276,7 +276,7 @@ namespace DorbeRex
             }
             else
             {
-                Function.Call(Hash.STOP_AUDIO_SCENE, text);
+                Function.Call(Hash.STOP_AUDIO_SCENE, audioScene);
                 Function.Call(Hash.CLEAR_TIMECYCLE_MODIFIER);
             }
             ScriptCasinoBlackout = toggle;
@@ -422,7 +422,7 @@ namespace DorbeRex
                 TrollyGrab.TrollyGrabTypes type = (TrollyGrab.TrollyGrabTypes)(-1);
                 Model randomTrollyModel = GetRandomTrollyModel(ref type);
                 VaultType = type;
-                Vector3[] array = new Vector3[7]
+                Vector3[] positions = new Vector3[7]
                 {
                     new Vector3(2518.9f, -238.63f, -71.2624f),
                     new Vector3(2523.6f, -232.2945f, -71.2624f),
@@ -434,10 +434,10 @@ namespace DorbeRex
                 };
                 // Headings in degrees, paired by index with the positions above. Both arrays must
                 // stay the same length.
-                float[] array2 = new float[7] { 90f, 140f, 60f, 60f, -120f, -40f, -130f };
-                for (int i = 0; i < array.Length; i++)
+                float[] headings = new float[7] { 90f, 140f, 60f, 60f, -120f, -40f, -130f };
+                for (int i = 0; i < positions.Length; i++)
                 {
-                    TrollyGrab item = new TrollyGrab(World.CreatePropNoOffset(randomTrollyModel, array[i], new Vector3(0f, 0f, array2[i])), type);
+                    TrollyGrab item = new TrollyGrab(World.CreatePropNoOffset(randomTrollyModel, positions[i], new Vector3(0f, 0f, headings[i])), type);
                     VaultTrollies.Add(item);
                     // Each vault trolley goes into both lists, so the same object is tracked as
                     // vault loot and as a minigame.

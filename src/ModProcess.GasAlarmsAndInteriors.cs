@@ -53,15 +53,15 @@ namespace DorbeRex
                         // Grows by 0.01 per second of frame time, so the haze takes about 100
                         // seconds to reach 1, and about 7 seconds to reach the 0.07 harm
                         // threshold.
-                        fLocal_59700 += Game.LastFrameTime * 0.01f;
+                        HazeEvolution += Game.LastFrameTime * 0.01f;
                         // Kept in 0..1 because the same value drives both the "fill" and "fade"
                         // evolutions.
-                        fLocal_59700 = Clamp(fLocal_59700, 0f, 1f);
-                        Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, HazePtfxEffect, "fill", fLocal_59700, true);
-                        Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, HazePtfxEffect, "fade", fLocal_59700, true);
+                        HazeEvolution = Clamp(HazeEvolution, 0f, 1f);
+                        Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, HazePtfxEffect, "fill", HazeEvolution, true);
+                        Function.Call(Hash.SET_PARTICLE_FX_LOOPED_EVOLUTION, HazePtfxEffect, "fade", HazeEvolution, true);
                         // Below 0.07, or outside the vault, the else branch clears any screen
                         // effect and shake still active.
-                        if (fLocal_59700 >= 0.07f && EstIsPlayerPedInsideVault())
+                        if (HazeEvolution >= 0.07f && EstIsPlayerPedInsideVault())
                         {
                             // The first tick inside only starts the screen effect and shake;
                             // damage begins on the following ticks.

@@ -27,10 +27,10 @@ namespace DorbeRex
             // Read once, so the branch is fixed for the whole call. Model.Hash is a signed int, so
             // a hash with the top bit set is written as a negative literal, as in the first
             // branch.
-            int playerReservedModel = Game.Player.Character.Model.Hash;
+            int playerModelHash = Game.Player.Character.Model.Hash;
             // Any other model matches neither branch. The arrays then stay zero, and the loop
             // below still sets every slot but 2 to drawable 0, texture 0.
-            if (playerReservedModel == -1667301416)
+            if (playerModelHash == -1667301416)
             {
                 // Every case lists all twelve slots, zeros included, so a case can be read or
                 // copied without relying on the arrays' zero start.
@@ -684,7 +684,7 @@ namespace DorbeRex
                         break;
                 }
             }
-            else if (playerReservedModel == 1885233650)
+            else if (playerModelHash == 1885233650)
             {
                 // Same index layout as the first branch, with drawable ids for this model. Slot 0
                 // is 0 in every case here, where the first branch always uses 21.

@@ -55,12 +55,12 @@ namespace DorbeRex
                     }
                     else if (EntryBlip != null && EntryBlip.Exists() && !onMission)
                     {
-                        float distDesk = Game.Player.Character.Position.DistanceTo(EntryMarkerPosition);
+                        float distEntry = Game.Player.Character.Position.DistanceTo(EntryMarkerPosition);
 
                         // The marker and the one-time help text appear within 300 units, while the
                         // start prompt needs 1.5 units, so the player sees the location well
                         // before being able to trigger it.
-                        if (distDesk < 300f)
+                        if (distEntry < 300f)
                         {
                             // ShownNearbyHelpText is never reset in this method, so the nearby
                             // notice is shown once per script lifetime, not once per approach.
@@ -76,7 +76,7 @@ namespace DorbeRex
                         }
                         // The start prompt is refused while sprinting, jumping or during a screen
                         // fade, so a fade or movement cannot start the heist by accident.
-                        if (distDesk < 1.5f && !Game.Player.Character.IsSprinting && !Game.Player.Character.IsJumping && Screen.IsFadedIn)
+                        if (distEntry < 1.5f && !Game.Player.Character.IsSprinting && !Game.Player.Character.IsJumping && Screen.IsFadedIn)
                         {
                             Screen.ShowHelpTextThisFrame("Press ~INPUT_CONTEXT~ to start Belle's Diamond Casino Heist.");
 
@@ -801,7 +801,7 @@ namespace DorbeRex
                         Function.Call(Hash.DISPLAY_RADAR, true);
 
                         string sound = string.Empty;
-                        bool doPreProcessing = false;
+                        bool alarmsOn = false;
 
                         switch (Approach)
                         {
@@ -854,9 +854,9 @@ namespace DorbeRex
                                     Script.Wait(0);
                                 }
                                 Function.Call((Hash)0x2208438012482A1A, Game.Player.Character, true, false);
-                                // doPreProcessing is true only for the entrance and sewer
+                                // alarmsOn is true only for the entrance and sewer
                                 // approaches and is passed to SetCasinoAlarms.
-                                doPreProcessing = true;
+                                alarmsOn = true;
 
                                 break;
 
@@ -868,7 +868,7 @@ namespace DorbeRex
                                 Respawn.SetCustomRespawnPoint(new Vector3(2487.2795f, -288.8508f, -70.6943f), true);
 
                                 Extensions.SetPedLocation(Belle, new Vector3(2486.2795f, -288.8508f, -70.6943f), -109f, true);
-                                doPreProcessing = true;
+                                alarmsOn = true;
 
                                 break;
 
@@ -917,7 +917,7 @@ namespace DorbeRex
                         // control, just before the finale starts.
                         InitGuards();
 
-                        SetCasinoAlarms(doPreProcessing);
+                        SetCasinoAlarms(alarmsOn);
 
                         Index++;
                     }

@@ -451,13 +451,13 @@ namespace DorbeRex
         public void VaultControl()
         {
             // Door Slides
-            int id_1 =
+            int largeDoor =
                 Function.Call<int>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, 2533.5598f, -239.6175f, -71.7423f, 1.5f, Extensions.GetHashKey("ch_prop_ch_vault_slide_door_lrg"), false,
                     false, false);
             // Unfreezing is repeated every tick, which keeps the doors free even if something
             // re-freezes them.
-            if (Function.Call<bool>(Hash.DOES_ENTITY_EXIST, id_1))
-                Function.Call(Hash.FREEZE_ENTITY_POSITION, id_1, false);
+            if (Function.Call<bool>(Hash.DOES_ENTITY_EXIST, largeDoor))
+                Function.Call(Hash.FREEZE_ENTITY_POSITION, largeDoor, false);
 
             int door = Function.Call<int>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, 2536.1848f, -232.2094f, -71.7423f, 1.5f,
                 Extensions.GetHashKey("ch_prop_ch_vault_slide_door_sm"), false, false, false);

@@ -65,7 +65,7 @@ namespace DorbeRex
         private int GasControlIndex;
         private bool AlreadyLeftVaultOnce;
         private bool SetOffPoisonGas;
-        private float fLocal_59700;
+        private float HazeEvolution;
         private bool GasEffectsTriggered;
 
         private bool ShownNearbyHelpText;
@@ -796,17 +796,17 @@ namespace DorbeRex
                     AnimDicts[3].RequestAnimDict();
                     if (AnimDicts[3].HasAnimDictLoaded())
                     {
-                        Vector3 quernPos = PlayerMantrapCardSwipeData.Position;
-                        float quernHeading = PlayerMantrapCardSwipeData.Rotation.Z;
-                        Vector3 toPos = AnimDicts[3].GetAnimInitialOffsetPosition(PlayerMantrapCardSwipeData.Clips[0], quernPos, new Vector3(0, 0, quernHeading), 0.0f);
-                        Vector3 toRot = AnimDicts[3].GetAnimInitialOffsetRotation(PlayerMantrapCardSwipeData.Clips[0], quernPos, new Vector3(0, 0, quernHeading), 0.0f);
+                        Vector3 scannerPos = PlayerMantrapCardSwipeData.Position;
+                        float scannerHeading = PlayerMantrapCardSwipeData.Rotation.Z;
+                        Vector3 toPos = AnimDicts[3].GetAnimInitialOffsetPosition(PlayerMantrapCardSwipeData.Clips[0], scannerPos, new Vector3(0, 0, scannerHeading), 0.0f);
+                        Vector3 toRot = AnimDicts[3].GetAnimInitialOffsetRotation(PlayerMantrapCardSwipeData.Clips[0], scannerPos, new Vector3(0, 0, scannerHeading), 0.0f);
                         Function.Call(Hash.TASK_GO_STRAIGHT_TO_COORD, Game.Player.Character, toPos.X, toPos.Y, toPos.Z, 1.0f, 20000, toRot.Z, 0.01f);
                         Function.Call(Hash.SET_PED_KEEP_TASK, Game.Player.Character, true);
 
-                        Vector3 quernPos2 = BelleMantrapCardSwipeData.Position;
-                        float quernHeading2 = BelleMantrapCardSwipeData.Rotation.Z;
-                        Vector3 toPos2 = AnimDicts[3].GetAnimInitialOffsetPosition(BelleMantrapCardSwipeData.Clips[0], quernPos2, new Vector3(0, 0, quernHeading2), 0.0f);
-                        Vector3 toRot2 = AnimDicts[3].GetAnimInitialOffsetRotation(BelleMantrapCardSwipeData.Clips[0], quernPos2, new Vector3(0, 0, quernHeading2), 0.0f);
+                        Vector3 scannerPos2 = BelleMantrapCardSwipeData.Position;
+                        float scannerHeading2 = BelleMantrapCardSwipeData.Rotation.Z;
+                        Vector3 toPos2 = AnimDicts[3].GetAnimInitialOffsetPosition(BelleMantrapCardSwipeData.Clips[0], scannerPos2, new Vector3(0, 0, scannerHeading2), 0.0f);
+                        Vector3 toRot2 = AnimDicts[3].GetAnimInitialOffsetRotation(BelleMantrapCardSwipeData.Clips[0], scannerPos2, new Vector3(0, 0, scannerHeading2), 0.0f);
                         Function.Call(Hash.TASK_GO_STRAIGHT_TO_COORD, Belle, toPos2.X, toPos2.Y, toPos2.Z, 1.0f, 20000, toRot2.Z, 0.01f);
                         Function.Call(Hash.SET_PED_KEEP_TASK, Belle, true);
 

@@ -57,17 +57,17 @@ namespace DorbeRex {
         /// returns; interpolation starts on the following call.
         /// </summary>
         public void CamControl(Ped ped, int index) {
-            Vector3 pedpos = ped.Position;
+            Vector3 currentPos = ped.Position;
             Vector3 camPosition = new Vector3(2572.8652f, -255.7304f, -61.8246f);
             Vector3 startOffset = camPosition - new Vector3(2572.35f, -255.4523f, -68.3f);
             Vector3 startRotation = new Vector3(-90f, 0f, -0.6775f);
             float groundZ = -80f;
-            Vector3 pedPos = PedPositions[index];
+            Vector3 startPos = PedPositions[index];
             // Both distances are negative while the ped is above ground level at -80. For example,
             // a ped starting at Z -73.3 has a total distance of -6.7; at Z -76.65 the remaining
             // distance is -3.35, giving a progress of 0.5.
-            float totalDistance = groundZ - pedPos.Z;
-            float remainingDistance = groundZ - pedpos.Z;
+            float totalDistance = groundZ - startPos.Z;
+            float remainingDistance = groundZ - currentPos.Z;
 
             Vector3 endOffset = new Vector3(0.1772f, -1.044f, 4.12f);
             Vector3 endRotation = new Vector3(-76.443f, -0.1192f, 0.3766f);
@@ -98,9 +98,9 @@ namespace DorbeRex {
                 var bonePosition = ped.Bones[Bone.SkelSpine0].Position;
                 // The spine offset is subtracted from the end offset in X and Y only, so that at
                 // the bottom the camera follows the ped's body sway and not its root position.
-                Vector3 pedCoords = pedpos - bonePosition;
-                endOffset.X -= pedCoords.X;
-                endOffset.Y -= pedCoords.Y;
+                Vector3 spineOffset = currentPos - bonePosition;
+                endOffset.X -= spineOffset.X;
+                endOffset.Y -= spineOffset.Y;
                 attachPosition = LerpVector(startOffset, endOffset, progress);
                 Cam.AttachTo(ped, attachPosition);
                 // Shake starts once while the ped moves and is never stopped here, so it carries
