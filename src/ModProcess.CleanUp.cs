@@ -490,9 +490,8 @@ namespace DorbeRex
 
             // Approach was reset above, so each approach's name is asked for in turn. The
             // "INVALID" check skips the native calls for Invalid.
-            foreach (object value in Enum.GetValues(typeof(Approaches)))
+            foreach (Approaches approach in Enum.GetValues(typeof(Approaches)))
             {
-                var approach = (Approaches)value;
                 string cutscene = GetIntroCutsceneString(approach);
 
                 if (cutscene != "INVALID")

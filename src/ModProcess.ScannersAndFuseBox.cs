@@ -26,13 +26,11 @@ namespace DorbeRex
             // null or empty list skips all scanner work.
             if (lFingerprintScanners?.Count > 0)
             {
-                int ThermalChargesRemaining = 0;
-
                 // Get how many fingerprint scanners have been used to get a way out
                 var UsedFingerprintScanners = lFingerprintScanners.Where(p => p != null && !p.CanBeUsed).ToList();
 
                 // We need only 3 of those, so calculate how many thermal charges we need
-                ThermalChargesRemaining = 3 - UsedFingerprintScanners.Count;
+                int ThermalChargesRemaining = 3 - UsedFingerprintScanners.Count;
 
                 // Update number timer bar
                 if (ThermalChargesBar != null)

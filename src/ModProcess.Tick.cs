@@ -537,7 +537,7 @@ namespace DorbeRex
                         {
                             // The stage stays here until every interior in the array reports
                             // ready.
-                            if (Array.TrueForAll(Interiors, p => Function.Call<bool>(Hash.IS_INTERIOR_READY, p).Equals(true)))
+                            if (Array.TrueForAll(Interiors, p => Function.Call<bool>(Hash.IS_INTERIOR_READY, p)))
                             {
                                 // Interiors[4] gets the vault dressing, and the wall-damage prop
                                 // hide near the vault lies within a 25-unit radius; the flag

@@ -724,7 +724,7 @@ namespace DorbeRex
             // Returns true only on a call where every door was already registered; on the first
             // call unregistered doors are only added, so the caller must keep calling each tick
             // until the state has been applied to all four.
-            if (sets.All(p => p.Equals(true)))
+            if (sets.All(p => p))
             {
                 // State 0 is treated as unlocked; any other state marks the mantrap as locked.
                 this.UnlockedMantrap = state == 0;
@@ -897,8 +897,6 @@ namespace DorbeRex
                         this.MantrapSwipeIndex = 5;
                     break;
             }
-
-            return;
         }
     }
 }

@@ -71,7 +71,6 @@ namespace DorbeRex {
 
             Vector3 endOffset = new Vector3(0.1772f, -1.044f, 4.12f);
             Vector3 endRotation = new Vector3(-76.443f, -0.1192f, 0.3766f);
-            float fieldOfView;
             float startFov = 37.5631f;
             float endFov = 27.2602f;
 
@@ -84,25 +83,20 @@ namespace DorbeRex {
             }
 
             if (Cam.Exists()) {
-                float progress = 1f;
-                progress -= remainingDistance / totalDistance;
+                float progress = 1f - remainingDistance / totalDistance;
                 // Clamping keeps the camera at its start pose when the ped sits above the slot
                 // height and at its end pose when it drops below -80.
                 progress = Clamp(progress, 0f, 1f);
-                fieldOfView = LerpFloat(startFov, endFov, progress);
-                Cam.FieldOfView = fieldOfView;
-                Vector3 rotation = LerpVector(startRotation, endRotation, progress);
-                Cam.Rotation = rotation;
+                Cam.FieldOfView = LerpFloat(startFov, endFov, progress);
+                Cam.Rotation = LerpVector(startRotation, endRotation, progress);
 
-                Vector3 attachPosition;
                 var bonePosition = ped.Bones[Bone.SkelSpine0].Position;
                 // The spine offset is subtracted from the end offset in X and Y only, so that at
                 // the bottom the camera follows the ped's body sway and not its root position.
                 Vector3 spineOffset = currentPos - bonePosition;
                 endOffset.X -= spineOffset.X;
                 endOffset.Y -= spineOffset.Y;
-                attachPosition = LerpVector(startOffset, endOffset, progress);
-                Cam.AttachTo(ped, attachPosition);
+                Cam.AttachTo(ped, LerpVector(startOffset, endOffset, progress));
                 // Shake starts once while the ped moves and is never stopped here, so it carries
                 // on after the ped halts.
                 if (ped.Speed != 0f && !Cam.IsShaking) {

@@ -59,7 +59,7 @@ namespace DorbeRex.Particles {
                         }
                     }
 
-                    if (bulletHits.Any(p => p.Equals(true))) {
+                    if (bulletHits.Any(p => p)) {
                         // Attachments are updated first so the effect spawns at where the ped is
                         // drawn this frame.
                         Function.Call(Hash.PROCESS_ENTITY_ATTACHMENTS, ped);
