@@ -506,7 +506,7 @@ namespace DorbeRex
                         CashRoomVaultDoorOpeningSound = true;
                     }
 
-                    // This rotates the door from 180 to 100 degrees over 10 units and returns true
+                    // This rotates the door from 180 to 100 degrees over 10 seconds and returns true
                     // when it is done; the elapsed time is reset again for the closing swing.
                     if (this.InterpCashRoomVaultDoorHeading(180.0f, 100.0f, 10.0f))
                     {

@@ -725,8 +725,8 @@ namespace DorbeRex
 
                                     CutsceneTools.ResetCutscenePedCompArrays();
 
-                                    // Each ped's own value from the inner native is passed back to
-                                    // the outer one, for the player and for Belle.
+                                    // The player and Belle are each kept in the interior they are
+                                    // in.
                                     Function.Call((Hash)0x82EBB79E258FA2B7, Game.Player.Character, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Game.Player.Character));
                                     Function.Call((Hash)0x82EBB79E258FA2B7, Belle, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Belle));
                                 }
@@ -884,7 +884,8 @@ namespace DorbeRex
                                 break;
                         }
 
-                        // The player's current weapon state is reapplied after the teleports.
+                        // The player is forced into the room they now stand in, so the
+                        // interior draws at once after the teleports.
                         Function.Call(Hash.FORCE_ROOM_FOR_ENTITY, Game.Player.Character, Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Game.Player.Character), Function.Call<int>(Hash.GET_ROOM_KEY_FROM_ENTITY, Game.Player.Character));
                         Function.Call(Hash.TRIGGER_MUSIC_EVENT, sound);
 
